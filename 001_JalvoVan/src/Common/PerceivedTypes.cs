@@ -1,0 +1,13 @@
+namespace Common
+{
+	public enum PerceivedTypes
+	{
+		None,
+		Image,
+		Text,
+		Audio,
+		Video,
+		Compressed,
+		System
+	}
+}

@@ -1,0 +1,10 @@
+using System.Timers;
+using Common;
+
+namespace JalvoVan.Framework
+{	
+	public interface JHandlerCallback
+	{
+		void handleMessage( JMessage msg );
+	}
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Windows.Forms;
+
+using Http;
+using DB;
+
+namespace cssp
+{
+public class svrparam
+{
+	public HttpSession session;
+	public HttpRequest request;
+	public HttpResponse response;
+};
+
+public class _Base
+{
+	public Server server;
+	public HttpSession session;
+	public HttpRequest request;
+	public HttpResponse response;
+	
+	public void Process( svrparam p )
+	{
+		try
+		{
+			server = (Server)p.session.server;
+			session = p.session;
+			request = p.request;
+			response = p.response;
+            
+			if( request.Header["Host"] == null )
+			{
+				response.Status("400 Bad Request");
+				return;
+			}
+			
+			//-----------------------------------------------------------------------------------------
+			Proc( response );
+        }
+		catch( Exception e )
+		{
+			Server.Log( "_Base.Process():" + e.Message );
+		}
+	}
+	
+	public virtual void Proc( HttpResponse response )
+	{
+		Html( response );
+	}
+	
+	public virtual void Html( HttpResponse response )
+	{
+	}
+};
+
+public class _Factory
+{
+	public static _Base CreatePage( string name )
+	{
+		int pos = name.LastIndexOf('.');
+		string strTarget = name;
+		if( pos != -1 )
+		{
+			strTarget = name.Substring( 0, pos );
+			string ext = name.Substring( pos + 1 );
+		}
+		
+		if( strTarget == "/config" )
+		{
+			return new RegAndroid();
+		}
+
+		else if( strTarget == "/getmsg" )
+		{
+			return new GetMsg();
+		}
+		
+		else if( strTarget == "/disconnect" )
+		{
+			return new Disconnect();
+		}
+
+		else
+		{
+			return new Default();
+		}
+	}
+	
+	public static void SessionOpen( HttpSession session )
+	{
+	}
+	
+	public static void SessionClose( HttpSession session )
+	{
+	}
+}
+}
