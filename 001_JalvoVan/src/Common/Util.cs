@@ -38,7 +38,7 @@ namespace Common
         public static string mFriendsList = "";
         private static HttpWebRequest m_req;
         public static string mMAC = "";
-        public static JalvoVan.IxneLio.EmotItem mSendEmot = null;
+        public static JalvoVan.IxneLio.EmotiItem mSendEmot = null;
         private static System.Diagnostics.Process ExeProcess = null;
         public static Dictionary<string, object> mEmot;
 

@@ -195,7 +195,7 @@ namespace JalvoVan.Framework
 
 			bmp = new System.Drawing.Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			MGraphics				g = new MGraphics();
-			g.Canvas(Graphics.FromImage(bmp), Style().Width, Style().Height);
+			g.Canvas(System.Drawing.Graphics.FromImage(bmp), Style().Width, Style().Height);
 
 			if (mRenderer == null)	mRenderer = new MRenderer();
 

@@ -8,7 +8,7 @@
  * by the four Set*Position helpers, and IsHttp colours text that contains a link blue.
  */
 using JalvoVan.Framework;
-using JalvoVan.Framework.XFormsRepeat;
+using static JalvoVan.Framework.XFormsRepeat;
 using System;
 using System.Drawing;
 using System.Collections.Generic;
