@@ -675,8 +675,6 @@ namespace BrileRex
             this.Text = Http.HttpCloudClient.GetPINCode();
 
             // 로컬 http 서버 시작
-            config.PROXY_SERVER_IP = "proxy.example";
-            config.PROXY_SERVER_PORT = 8188;
 
             httpServer = new Http.HttpServer();
             httpServer.Start(config.SERVER_PORT);

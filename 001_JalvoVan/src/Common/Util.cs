@@ -73,7 +73,7 @@ namespace Common
             return str_hh + ":" + str_mm;
         }
 
-        public static string GetTextFromFile(string path, LogFile lf)
+        public static string GetTextFromFile(string path, LogFile lf = null)
         {
             try
             {
@@ -92,7 +92,7 @@ namespace Common
             return "";
         }
 
-        public static string GetTextFromFile(string path, string encode, LogFile lf)
+        public static string GetTextFromFile(string path, string encode, LogFile lf = null)
         {
             try
             {
@@ -112,7 +112,7 @@ namespace Common
             return "";
         }
 
-        public static bool WriteTextToFile(string path, string text, LogFile lf)
+        public static bool WriteTextToFile(string path, string text, LogFile lf = null)
         {
             try
             {
@@ -132,7 +132,7 @@ namespace Common
             return false;
         }
 
-        public static bool WriteTextToFile(string path, string text, string encode, LogFile lf)
+        public static bool WriteTextToFile(string path, string text, string encode, LogFile lf = null)
         {
             try
             {

@@ -19,6 +19,19 @@ public class _Base
 	public HttpSession session;
 	public HttpRequest request;
 	public HttpResponse response;
+
+	public Server Server { get { return server; } }
+	public HttpSession Session { get { return session; } }
+	public HttpRequest Request { get { return request; } }
+	public HttpResponse Response { get { return response; } }
+
+	// true 이면 서버가 페이지를 자기 스레드에서 실행함
+	public virtual bool UseThread() { return false; }
+
+	// Proc/Html 을 두지 않은 페이지의 본문
+	public virtual void PageLoad()
+	{
+	}
 	
 	public void Process( svrparam p )
 	{
@@ -51,6 +64,7 @@ public class _Base
 	
 	public virtual void Html( HttpResponse response )
 	{
+		PageLoad();
 	}
 };
 

@@ -9,7 +9,7 @@ namespace PCVServer
                 return;
             }
             string[] startArgs = new string[4];
-            startArgs[0] = Common.NPath.AppPath;
+            startArgs[0] = Common.Path.AppPath;
             startArgs[1] = args[0];
             startArgs[2] = args[1];
             startArgs[3] = "1234";

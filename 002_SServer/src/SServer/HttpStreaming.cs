@@ -127,7 +127,7 @@ namespace SServer
                 Program.Log.WriteLine(timeStart);
                 string ffmpeg_args = Program.Config.STREAMING_FFMPEG_PARAMS;
                 ffmpeg_args = ffmpeg_args.Replace("@SRC@", Src);
-                ffmpeg_args = ffmpeg_args.Replace("@HOST@", "http://" + SServer.Common.Util.GetIP());
+                ffmpeg_args = ffmpeg_args.Replace("@HOST@", "http://" + Common.Util.GetIP());
                 ffmpeg_args = ffmpeg_args.Replace("@ID@", Id);
                 ffmpeg_args = ffmpeg_args.Replace("@START_TIME@", timeStart);
                 if (Program.Config.V_HEIGHT == 240 || Program.Config.V_HEIGHT == 480)
@@ -164,8 +164,8 @@ namespace SServer
                     }
                 }
 
-                string ffmpeg_bat = SServer.Common.Path.MapPath("/temp/" + Id + ".bat");
-                SServer.Common.Util.WriteTextToFile(ffmpeg_bat, ffmpeg_args, Program.Log);
+                string ffmpeg_bat = Common.Path.MapPath("/temp/" + Id + ".bat");
+                Common.Util.WriteTextToFile(ffmpeg_bat, ffmpeg_args, Program.Log);
 
                 ffmpegProcess = new Process();
                 ffmpegProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
@@ -173,8 +173,9 @@ namespace SServer
                 ffmpegProcess.StartInfo.RedirectStandardOutput = false;
                 ffmpegProcess.StartInfo.UseShellExecute = true;
                 ffmpegProcess.StartInfo.WorkingDirectory = Program.Config.APP_PATH;
-                ffmpegProcess.StartInfo.FileName = ffmpeg_bat;
-                ffmpegProcess.StartInfo.Arguments = ffmpeg_args;
+                // Mono 6.8 doesn't hand a file that isn't executable to the shell (xdg-open): name it
+                ffmpegProcess.StartInfo.FileName = "xdg-open";
+                ffmpegProcess.StartInfo.Arguments = "\"" + ffmpeg_bat + "\"";
                 Program.Log.WriteLine("start ffmpeg index {0}", index);
                 ffmpegProcess.Start();
             }
