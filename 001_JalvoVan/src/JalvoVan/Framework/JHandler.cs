@@ -48,7 +48,9 @@ namespace JalvoVan.Framework
 					timer.Dispose();
 					if (mContext != null)	mContext.Post(delegate(object m) { Deliver((JMessage)m); }, msg);
 					else					Deliver(msg);
-				}, null, Math.Max(0, delay), Timeout.Infinite);
+				}, null, Timeout.Infinite, Timeout.Infinite);
+				// Started only once the variable holds the timer, which the callback disposes.
+				timer.Change(Math.Max(0, delay), Timeout.Infinite);
 				return true;
 			} catch (Exception e) {
 				MUtils.WriteLog("JHandler::Schedule", e);
