@@ -403,8 +403,9 @@ namespace BrileRex
 			ps.StartInfo.UseShellExecute = true;
 
             ps.StartInfo.WorkingDirectory = Path.AppPath + @"/theme";
-            ps.StartInfo.FileName = Path.AppPath + @"/theme/xprint.cmd";
-            ps.StartInfo.Arguments = "";
+            // Mono 6.8 doesn't hand a file that isn't executable to the shell (xdg-open): name it
+            ps.StartInfo.FileName = "xdg-open";
+            ps.StartInfo.Arguments = "\"" + Path.AppPath + @"/theme/xprint.cmd" + "\"";
 
             InvokeMsg("");
             InvokeMsg("xprint " + target);

@@ -39,6 +39,10 @@ namespace BrileRex
             mWindow = new XFormsAppWindow(mContext);
             mWindow.Load("form/ThemeMain.jalsafen");
             this.Controls.Add(mWindow.NativeView());
+            // 프로젝트 폴더를 끌어 놓으면 빌드
+            mWindow.NativeView().AllowDrop = true;
+            mWindow.NativeView().DragEnter += (s, e) => e.Effect = DragDropEffects.Copy;
+            mWindow.NativeView().DragDrop += (s, e) => BuildTheme(((string[])e.Data.GetData(DataFormats.FileDrop))[0]);
 			InitializeComponent();
 		}
 
@@ -167,12 +171,12 @@ namespace BrileRex
             fpath = Common.Path.MapPath("/temp/") + strGuid + ".zip";
 
             string message = "";
-            message = Common.Util.HttpPostUpload("http://themebuild.example/uproj.php?id=" + strGuid, fpath, strGuid, "zip");
+            message = Common.Util.HttpPostUpload(MainForm.Config.THEME_BUILD_URL + "/uproj.php?id=" + strGuid, fpath, strGuid, "zip");
             // Any reply other than "Success", after trimming, ends the method without showing
             // anything.
             if (message.Trim().Equals("Success"))
             {
-                string strIps = Common.Util.GetHtml("http://themebuild.example/cserv.php?id=theme").Trim();
+                string strIps = Common.Util.GetHtml(MainForm.Config.THEME_BUILD_URL + "/cserv.php?id=theme").Trim();
                 // An empty reply from the server lookup sends the build request to a local
                 // endpoint; otherwise the host and port are cut from the ip and port tags.
                 if (strIps.Equals(""))

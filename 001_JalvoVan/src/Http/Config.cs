@@ -20,6 +20,7 @@ namespace Http
         public static string VELRIVIA_A = "";
         public static string VELRIVIA_S = "";
         public static string VELRIVIA_UA = "";
+        public string THEME_BUILD_URL = "http://themebuild.example"; // 이 주소의 uproj.php, cserv.php (http://host:port)
 
         // 로컬 서버와 Talk Proxy
         public string CONTENT_PATH = Common.Path.AppPath;

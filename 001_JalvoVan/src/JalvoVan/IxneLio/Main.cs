@@ -1,5 +1,6 @@
 /*
- * Code behind the main screen (form/Main.jalsafen): the tabs load their screens into "Page".
+ * Code behind the main screen (form/Main.jalsafen): the tabs load their screens into "Page"; the
+ * theme buttons open the theme import and the theme maker windows.
  */
 using JalvoVan.Framework;
 
@@ -15,6 +16,20 @@ namespace JalvoVan.IxneLio
         public void Tab2_OnClick(MEvent e)
         {
             LoadPage(e, "form/Tab2.jalsafen");
+        }
+
+        public void THEME_IMPORT_BTN_OnClick(MEvent e)
+        {
+            BrileRex.MainForm main = BrileRex.MainForm.Log.m_main;
+            main.mImportThemeForm = new BrileRex.ImportThemeForm();
+            main.mImportThemeForm.Show();
+        }
+
+        public void THEME_PROJECT_BTN_OnClick(MEvent e)
+        {
+            BrileRex.MainForm main = BrileRex.MainForm.Log.m_main;
+            main.mProjectThemeForm = new BrileRex.ProjectThemeForm();
+            main.mProjectThemeForm.Show();
         }
 
         private void LoadPage(MEvent e, string path)
