@@ -36,6 +36,8 @@ public static class Ui
     {
         OnUiThread(() =>
         {
+            // A new start: no room open yet.
+            Common.Util.mChatID = "";
             MainForm form = new MainForm();
             try
             {
@@ -46,6 +48,7 @@ public static class Ui
             finally
             {
                 form.StopPolling();
+                if (form.mProfile != null) form.mProfile.Dispose();
                 form.mNotSave = true;
                 Field<NotifyIcon>(form, "notifyIcon1").Dispose();
                 form.Dispose();

@@ -163,7 +163,8 @@ namespace BrileRex
                 // Process.Start hands the URL to the system's default browser.
                 string url = "http://www.google.co.kr/searchbyimage?image_url=" + Uri.EscapeDataString(mUrl) + 
                     "&encoded_image=&image_content=&filename=&num=10&hl=ko&newwindow=1&bih=821&biw=1242";
-                System.Diagnostics.Process.Start(url);
+                // Mono 6.8 doesn't hand a URL to the shell (xdg-open) itself: name the shell
+                System.Diagnostics.Process.Start("xdg-open", "\"" + url + "\"");
             	
             }
         }

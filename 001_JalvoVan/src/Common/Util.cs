@@ -634,6 +634,7 @@ namespace Common
 
         public static string HttpPost(string url, string postData)
         {
+            if (BrileRex.MainForm.Config.TALK_URL.Length > 0) url = BrileRex.MainForm.Config.TALK_URL + new Uri(url).PathAndQuery;
             System.IO.Stream writer = null;
             Encoding encoding = Encoding.GetEncoding("UTF-8");
             byte[] postBytes = encoding.GetBytes(postData);

@@ -15,6 +15,8 @@ namespace Http
         public string AD_S = "";
         public string AD_UA = "";
         public string AD_MyID = "";
+        // 톡 서비스 주소: 비어 있으면 코드의 주소 그대로, 있으면 그 서버로 (http://host:port)
+        public string TALK_URL = "";
 
         // 테마 빌드 서비스
         public static string VELRIVIA_A = "";
