@@ -43,10 +43,39 @@ public class MainWindowTests
             Ui.AnswerMessageBox(form, DialogResult.OK);
             close.PerformClick();
             Assert.False(form.Visible);
-            // The window's size and place are kept for the next start.
-            Hashtable saved = Common.Util.ReadHashtable(Path.Combine(Ui.AppPath, "config.cfg"));
-            Assert.Equal("" + form.Height, saved["_wheight_"]);
         });
+    }
+
+    [Fact]
+    public void WindowPlaceAndGroupChatsAreKeptBetweenStarts()
+    {
+        Ui.WriteConfig(new Hashtable { { "_wheight_", "480" }, { "_wleft_", "30" }, { "_wtop_", "40" } });
+        var room = new System.Collections.Generic.Dictionary<string, object> { { "directChatId", "9" }, { "nickName", "모임" } };
+        Common.Util.WriteList(Path.Combine(Ui.AppPath, "group.cfg"), new System.Collections.Generic.List<object> { room });
+        Ui.Run(form =>
+        {
+            // Mono centres the window after its Load (StartPosition), so only the height stays.
+            Assert.Equal(480, form.Height);
+            Assert.Equal("모임", ((System.Collections.Generic.Dictionary<string, object>)form.mGroupChatList[0])["nickName"]);
+
+            // Hidden to the tray and shown again from its menu.
+            form.HideControl();
+            Ui.Field<ToolStripMenuItem>(form, "toolStripMenuItemOpen").PerformClick();
+            Assert.True(form.Visible);
+
+            form.Top = 60;
+            Ui.Pump(200);
+            form.mGroupChatList.Clear();
+            form.mGroupChatList.Add(new System.Collections.Generic.Dictionary<string, object> { { "directChatId", "10" } });
+            Ui.AnswerMessageBox(form, DialogResult.OK);
+            form.Close();
+        });
+        Hashtable saved = Common.Util.ReadHashtable(Path.Combine(Ui.AppPath, "config.cfg"));
+        Assert.Equal("480", saved["_wheight_"]);
+        Assert.Equal("60", saved["_wtop_"]);
+        var groups = Common.Util.ReadList(Path.Combine(Ui.AppPath, "group.cfg"));
+        Assert.Equal("10", ((System.Collections.Generic.Dictionary<string, object>)groups[0])["directChatId"]);
+        File.Delete(Path.Combine(Ui.AppPath, "group.cfg"));
     }
 
     [Fact]
