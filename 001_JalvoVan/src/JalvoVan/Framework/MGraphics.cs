@@ -156,7 +156,6 @@ namespace JalvoVan.Framework
 		//----------------------------------------------------------------------------
 		// text
 		public void		SetFont(MFont font)		{ mFont = font; }
-		public MFont	Font()					{ return mFont; }
 
 		/// <summary>
 		/// Width of the text on one line in the current font, rounded up.

@@ -37,7 +37,6 @@ namespace JalvoVan.Framework
 
 		public void		Move(int x, int y)			{ mMoveX += x;	mMoveY += y; }
 		public void		Next(MRenderer r)			{ mNext = r; }
-		public MRenderer	Next()					{ return mNext; }
 		public void		NextItem(MRenderer r)		{ mNextItem = r; }
 
 		public void		SetAlpha(int alpha)

@@ -32,7 +32,6 @@ namespace JalvoVan.Framework
 			public void				SetId(string id, XFormsControl control)		{ mIds.put(id, control); }
 			public void				SetRef(string r, XFormsControl control)		{ mRefs.put(r, control); }
 			public XFormsControl	ById(string id)								{ return mIds.get(id); }
-			public XFormsControl	ByRef(string r)								{ return mRefs.get(r); }
 
 			// A press on the row itself, outside its controls, counts as a press on the row.
 			public override void	OnClick()
@@ -81,8 +80,6 @@ namespace JalvoVan.Framework
 			BindRow(index, false);
 			Redraw();
 		}
-
-		public MDataProvider<object>	DataProvider()	{ return mProvider; }
 
 		public void		DataProvider(MDataProvider<object> provider)
 		{
