@@ -1,28 +1,44 @@
-// B3 and B4: BrileRex's local HTTP server, its pages, the User table, and the stand-in relay.
+// B3 and B4: a first start of BrileRex.exe (no config.cfg yet): the PIN in the title, the local HTTP
+// server on SERVER_PORT with its pages and the User table, and the client to the stand-in relay on
+// PROXY_SERVER_PORT (both ports from Server.xml).
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using System.Threading;
+using System.Threading.Tasks;
 using Mono.Data.Sqlite;
 using Xunit;
 
-public class LocalServer : IDisposable
+public class FirstStart : IDisposable
 {
-    public int Port = Net.FreePort();
-    public Http.HttpServer Server = new Http.HttpServer();
+    public Http.Config Config = new Http.Config();
+    public Process Relay, App;
+    public string Pin;
 
-    public LocalServer() { Server.Start(Port); }
+    public FirstStart()
+    {
+        File.Delete(Path.Combine(Ui.AppPath, "config.cfg"));
+        Config.Load(Path.Combine(Ui.AppPath, "Server.xml"));
+        Relay = Process.Start(new ProcessStartInfo("python3", "\"" + Net.Repo("stubs/relay.py") + "\" " + Config.PROXY_SERVER_PORT) { UseShellExecute = false, RedirectStandardOutput = true });
+        Relay.StandardOutput.ReadLine(); // "relay on ..."
+        App = Ui.Start();
+        Pin = Relay.StandardOutput.ReadLine().Replace("registered ", "");
+    }
 
-    public void Dispose() { Server.Close(); }
+    public void Dispose()
+    {
+        App.Kill();
+        Relay.Kill();
+    }
 }
 
-public class LocalServerTests : IClassFixture<LocalServer>
+[Collection("ui")]
+public class LocalServerTests : IClassFixture<FirstStart>
 {
+    FirstStart start;
     int port;
-    Http.HttpServer server;
 
-    public LocalServerTests(LocalServer s) { port = s.Port; server = s.Server; }
+    public LocalServerTests(FirstStart start) { this.start = start; port = start.Config.SERVER_PORT; }
 
     static string Column(string phone, string column)
     {
@@ -34,6 +50,14 @@ public class LocalServerTests : IClassFixture<LocalServer>
             cmd.Parameters.AddWithValue("@p", phone);
             return (string)cmd.ExecuteScalar();
         }
+    }
+
+    [Fact]
+    public void FirstStartShowsThePinOfThisMachineInTheTitle()
+    {
+        Common.Util.GetMAC();
+        Assert.Equal(Http.HttpCloudClient.GetPINCode(), start.Pin);
+        Assert.NotEqual("", Ui.XDo("search --sync --name ^" + start.Pin + "$"));
     }
 
     [Fact]
@@ -75,30 +99,25 @@ public class LocalServerTests : IClassFixture<LocalServer>
     [Fact]
     public void RelayedRequestGetsTheSameAnswer()
     {
-        Common.Util.mMAC = "00112233AABB";
-        string pin = Http.HttpCloudClient.GetPINCode();
-        int relayPort = Net.FreePort();
-        ProcessStartInfo info = new ProcessStartInfo("python3", "\"" + Net.Repo("stubs/relay.py") + "\" " + relayPort);
-        info.UseShellExecute = false;
-        info.RedirectStandardOutput = true;
-        Process relay = Process.Start(info);
-        Http.HttpCloudClient client = new Http.HttpCloudClient(server, "127.0.0.1", relayPort);
-        try
-        {
-            relay.StandardOutput.ReadLine(); // "relay on ..."
-            client.Start();
-            Assert.Equal("registered " + pin, relay.StandardOutput.ReadLine());
+        int relayPort = start.Config.PROXY_SERVER_PORT;
+        string path = "/config?phone=0107777&androidip=10+0+0+7&installId=r&version=1";
+        string relayed = Net.Text(Net.Get(relayPort, "/" + start.Pin + path));
+        Assert.Equal("{\"result\":\"1\"}", relayed);
+        Assert.Equal(Net.Text(Net.Get(port, path)), relayed);
+        Assert.StartsWith("HTTP/1.1 404", Encoding.ASCII.GetString(Net.Get(relayPort, "/000000" + path)));
+    }
 
-            string path = "/config?phone=0107777&androidip=10+0+0+7&installId=r&version=1";
-            string relayed = Net.Text(Net.Get(relayPort, "/" + pin + path));
-            Assert.Equal("{\"result\":\"1\"}", relayed);
-            Assert.Equal(Net.Text(Net.Get(port, path)), relayed);
-            Assert.StartsWith("HTTP/1.1 404", Encoding.ASCII.GetString(Net.Get(relayPort, "/000000" + path)));
-        }
-        finally
-        {
-            client.thread.Abort();
-            relay.Kill();
-        }
+    [Fact]
+    public async Task GetMsgAndDisconnectReachTheWindow()
+    {
+        Assert.Equal("{\"result\":\"1\"}", Net.Text(Net.Get(port, "/getmsg?name=friend&msg=hello")));
+        Assert.Equal("{\"result\":\"-1\"}", Net.Text(Net.Get(port, "/getmsg?name=friend")));
+
+        // The window asks before it closes (a box with OK and Cancel): stay open.
+        Task<byte[]> answer = Task.Run(() => Net.Get(port, "/disconnect"));
+        Assert.NotEqual("", Ui.XDo("search --sync --name ^Cancel$"));
+        Ui.XDo("key Escape");
+        Assert.Equal("{\"result\":\"1\"}", Net.Text(await answer));
+        Assert.False(start.App.HasExited);
     }
 }

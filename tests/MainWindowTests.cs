@@ -1,8 +1,12 @@
-// B1 and B2: the main window, its tray menu, the second-start message, and the friend list.
+// B1, B2 and B9: the main window, its tray menu, the second-start message, the friend list, and the
+// window's place and group chats kept by a close.
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using BrileRex;
 using JalvoVan.Framework;
@@ -39,15 +43,47 @@ public class MainWindowTests
             Ui.AnswerMessageBox(form, DialogResult.Cancel);
             close.PerformClick();
             Assert.True(form.Visible);
-
-            Ui.AnswerMessageBox(form, DialogResult.OK);
-            close.PerformClick();
-            Assert.False(form.Visible);
         });
     }
 
     [Fact]
-    public void WindowPlaceAndGroupChatsAreKeptBetweenStarts()
+    public void ClosingAfterTheQuestionKeepsWindowPlaceAndGroupChats()
+    {
+        Ui.WriteConfig(new Hashtable { { "_wheight_", "480" } });
+        string groups = Path.Combine(Ui.AppPath, "group.cfg");
+        var room = new System.Collections.Generic.Dictionary<string, object> { { "directChatId", "9" }, { "nickName", "모임" } };
+        Common.Util.WriteList(groups, new System.Collections.Generic.List<object> { room });
+        // the tests' own disposed windows may still show under the title: take the new one
+        string[] before = Ui.XDo("search --onlyvisible --name \"BrileRex v2.7\"").Split('\n');
+        Process app = Ui.Start();
+        try
+        {
+            string window = null;
+            for (int i = 0; window == null && i < 300; i++, Thread.Sleep(200))
+                window = Ui.XDo("search --onlyvisible --name \"BrileRex v2.7\"").Split('\n').Except(before).FirstOrDefault();
+            Assert.NotNull(window);
+            File.Delete(groups);
+            Ui.XDo("windowmove " + window + " 30 60");
+            Ui.CloseWindow(window);
+            Assert.NotEqual("", Ui.XDo("search --sync --name ^Cancel$"));
+            Assert.False(app.HasExited);
+            Ui.XDo("key Return");
+            Assert.True(app.WaitForExit(30000));
+        }
+        finally
+        {
+            if (!app.HasExited) app.Kill();
+        }
+        Hashtable saved = Common.Util.ReadHashtable(Path.Combine(Ui.AppPath, "config.cfg"));
+        Assert.Equal("480", saved["_wheight_"]);
+        Assert.Equal("30", saved["_wleft_"]);
+        Assert.Equal("60", saved["_wtop_"]);
+        Assert.Equal("모임", ((System.Collections.Generic.Dictionary<string, object>)Common.Util.ReadList(groups)[0])["nickName"]);
+        File.Delete(groups);
+    }
+
+    [Fact]
+    public void HeightAndGroupChatsComeBackAndTheTrayShowsTheWindow()
     {
         Ui.WriteConfig(new Hashtable { { "_wheight_", "480" }, { "_wleft_", "30" }, { "_wtop_", "40" } });
         var room = new System.Collections.Generic.Dictionary<string, object> { { "directChatId", "9" }, { "nickName", "모임" } };
@@ -62,19 +98,7 @@ public class MainWindowTests
             form.HideControl();
             Ui.Field<ToolStripMenuItem>(form, "toolStripMenuItemOpen").PerformClick();
             Assert.True(form.Visible);
-
-            form.Top = 60;
-            Ui.Pump(200);
-            form.mGroupChatList.Clear();
-            form.mGroupChatList.Add(new System.Collections.Generic.Dictionary<string, object> { { "directChatId", "10" } });
-            Ui.AnswerMessageBox(form, DialogResult.OK);
-            form.Close();
         });
-        Hashtable saved = Common.Util.ReadHashtable(Path.Combine(Ui.AppPath, "config.cfg"));
-        Assert.Equal("480", saved["_wheight_"]);
-        Assert.Equal("60", saved["_wtop_"]);
-        var groups = Common.Util.ReadList(Path.Combine(Ui.AppPath, "group.cfg"));
-        Assert.Equal("10", ((System.Collections.Generic.Dictionary<string, object>)groups[0])["directChatId"]);
         File.Delete(Path.Combine(Ui.AppPath, "group.cfg"));
     }
 

@@ -7,6 +7,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
 using BrileRex;
 using JalvoVan.Framework;
 using Xunit;
@@ -20,8 +21,9 @@ public class ThemeTests
     public ThemeTests()
     {
         Ui.WriteConfig();
-        // the xdg-open stand-in runs the xprint.cmd that the import writes
+        // the xdg-open stand-in runs the xprint.cmd that the import writes, with the java stand-in
         Environment.SetEnvironmentVariable("PATH", Net.Repo("stubs") + ":" + Environment.GetEnvironmentVariable("PATH"));
+        Environment.SetEnvironmentVariable("JAVA_HOME", Net.Repo("stubs/java"));
         foreach (string d in new[] { "template", "temp", "import" })
             if (Directory.Exists(Theme(d))) Directory.Delete(Theme(d), true);
     }
@@ -137,6 +139,13 @@ public class ThemeTests
         Assert.Contains("<string name=\"app_name\">테마앱</string>", strings);
         Assert.Contains("<string name=\"theme_title\">파란 테마</string>", strings);
         Assert.Contains("<color name=\"title_color\">#ff336699</color>", File.ReadAllText(Template + "res/values/colors.xml"));
+        // decoded from the APK's binary XML (xprint.cmd)
+        XmlDocument manifest = new XmlDocument();
+        manifest.Load(Template + "AndroidManifest.xml");
+        Assert.Equal("com.test.theme.blue", manifest.DocumentElement.GetAttribute("package"));
+        XmlDocument color = new XmlDocument();
+        color.Load(Template + "res/color/text_color.xml");
+        Assert.Equal("item", color.DocumentElement.FirstChild.Name);
     }
 
     [Fact]
@@ -156,23 +165,27 @@ public class ThemeTests
         Ui.Run(form =>
         {
             Import(form);
-            // AXMLPrinter2 (xprint.cmd) is not here and leaves the manifest empty: this is its text.
-            File.WriteAllText(Template + "AndroidManifest.xml", "<manifest xmlns:android=\"http://schemas.android.com/apk/res/android\" android:versionCode=\"3\" android:versionName=\"1.2\" package=\"com.test.theme.blue\"/>");
             XFormsAppWindow w = OpenThemeMaker(form);
             Assert.Equal("패키지이름 : com.test.theme.blue", w.All("capPackage").Value());
-            Assert.Equal("버전코드 : 3", w.All("capVerCode").Value());
-            Assert.Equal("버전이름 : 1.2", w.All("capVerName").Value());
+            // Debian's aapt can't give the APK android:versionCode or versionName (no android.jar).
+            Assert.Equal("버전코드 : ", w.All("capVerCode").Value());
             Assert.Equal("테마이름 : 파란 테마", w.All("capTheme").Value());
             Assert.Equal("앱이름 : 테마앱", w.All("capApp").Value());
             XFormsRepeat list = (XFormsRepeat)w.All("List");
             Assert.Equal(1, list.ChildCount());
             Assert.Equal("파란 테마", ((XFormsRepeat.Item)list.ChildAt(0)).ById("ItemName").Value());
 
-            Rect r = w.All("TemplateTab3").WindowRect(null);
-            int x = r.left + r.width() / 2, y = r.top + r.height() / 2;
-            w.nativeTouchEvent(new MotionEvent(MotionEvent.ACTION_DOWN, x, y, 0));
-            w.nativeTouchEvent(new MotionEvent(MotionEvent.ACTION_UP, x, y, 0));
-            Ui.Until(() => "../img/tab_t_chatroom.png".Equals(w.All("template_tab_img").Value()));
+            // each tab shows its picture and opens its screen (the first tab's picture shows at first)
+            for (int tab = 11; tab >= 1; tab--)
+            {
+                object before = w.All("template_tab_img").Value();
+                Rect r = w.All("TemplateTab" + tab).WindowRect(null);
+                int x = r.left + r.width() / 2, y = r.top + r.height() / 2;
+                w.nativeTouchEvent(new MotionEvent(MotionEvent.ACTION_DOWN, x, y, 0));
+                w.nativeTouchEvent(new MotionEvent(MotionEvent.ACTION_UP, x, y, 0));
+                Ui.Until(() => !before.Equals(w.All("template_tab_img").Value()));
+            }
+            Assert.True(form.mProjectThemeForm.Visible);
             form.mProjectThemeForm.Close();
         });
     }

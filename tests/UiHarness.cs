@@ -1,7 +1,10 @@
-// Runs BrileRex's main window on its own STA thread with a message loop, for the UI tests.
+// Runs BrileRex's main window on its own STA thread with a message loop, for the UI tests; starts
+// BrileRex.exe as a user does and works its windows through the X display, where a test closes it
+// (the program kills its own process when it closes).
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -140,6 +143,38 @@ public static class Ui
         int x = r.left + r.width() / 2, y = r.top + r.height() / 2;
         Touch(form, MotionEvent.ACTION_DOWN, x, y);
         Touch(form, MotionEvent.ACTION_UP, x, y);
+    }
+
+    /// <summary>
+    /// Starts BrileRex.exe in its folder, as a user does (with the test's MONO_PATH and PATH).
+    /// </summary>
+    public static Process Start()
+    {
+        return Process.Start(new ProcessStartInfo("mono", "BrileRex.exe") { WorkingDirectory = AppPath, UseShellExecute = false });
+    }
+
+    /// <summary>
+    /// Runs xdotool on the test's display (for at most a minute) and returns what it printed.
+    /// </summary>
+    public static string XDo(string args)
+    {
+        ProcessStartInfo info = new ProcessStartInfo("timeout", "60 xdotool " + args) { UseShellExecute = false, RedirectStandardOutput = true };
+        using (Process p = Process.Start(info))
+        {
+            string output = p.StandardOutput.ReadToEnd().Trim();
+            p.WaitForExit();
+            return output;
+        }
+    }
+
+    /// <summary>
+    /// Asks the X window to close, as a window manager's close button does (WM_DELETE_WINDOW).
+    /// </summary>
+    public static void CloseWindow(string window)
+    {
+        const string script = "import sys; from Xlib import display, protocol; d = display.Display(); w = d.create_resource_object('window', int(sys.argv[1])); "
+            + "w.send_event(protocol.event.ClientMessage(window=w, client_type=d.intern_atom('WM_PROTOCOLS'), data=(32, [d.intern_atom('WM_DELETE_WINDOW'), 0, 0, 0, 0]))); d.flush()";
+        Process.Start(new ProcessStartInfo("/usr/bin/python3", "-c \"" + script + "\" " + window) { UseShellExecute = false }).WaitForExit();
     }
 
     /// <summary>

@@ -52,7 +52,7 @@ namespace JalvoVan.IxneLio
 
         private void LoadMessages()
         {
-            string json = Util.HttpPost("https://ch-talk.kakao.com:443/android/chats/" + mChatId + ".json", "since=0");
+            string json = Tab2.ChatRoom(mChatId, "0");
             Dictionary<string, object> result = (Dictionary<string, object>)MJson.Parse(json.Trim());
             if (result == null || (int)result["status"] < 0)
             {

@@ -724,7 +724,7 @@ namespace JalvoVan.IxneLio
         /// Posts "since=" plus the given value to the room-specific endpoint and returns the raw
         /// response text unparsed.
         /// </summary>
-        private string ChatRoom(string chatid, string since)
+        internal static string ChatRoom(string chatid, string since)
         {
             string request = "since=" + since;
             string chat =  Common.Util.HttpPost("https://ch-talk.kakao.com:443/android/chats/" + chatid + ".json", request);
