@@ -22,7 +22,9 @@ public class FirstStart : IDisposable
         Relay = Process.Start(new ProcessStartInfo("python3", "\"" + Net.Repo("stubs/relay.py") + "\" " + Config.PROXY_SERVER_PORT) { UseShellExecute = false, RedirectStandardOutput = true });
         Relay.StandardOutput.ReadLine(); // "relay on ..."
         App = Ui.Start();
-        Pin = Relay.StandardOutput.ReadLine().Replace("registered ", "");
+        Task<string> registered = Relay.StandardOutput.ReadLineAsync();
+        Assert.True(registered.Wait(60000), "BrileRex did not register with the relay");
+        Pin = registered.Result.Replace("registered ", "");
     }
 
     public void Dispose()
