@@ -116,8 +116,9 @@ public class LocalServerTests : IClassFixture<FirstStart>
         Assert.Equal("{\"result\":\"-1\"}", Net.Text(Net.Get(port, "/getmsg?name=friend")));
 
         // The window asks before it closes (a box with OK and Cancel): stay open.
+        string[] boxes = Ui.Windows("^Cancel$");
         Task<byte[]> answer = Task.Run(() => Net.Get(port, "/disconnect"));
-        Assert.NotEqual("", Ui.XDo("search --sync --name ^Cancel$"));
+        Ui.NewWindow("^Cancel$", boxes);
         Ui.XDo("key Escape");
         Assert.Equal("{\"result\":\"1\"}", Net.Text(await answer));
         Assert.False(start.App.HasExited);

@@ -4,9 +4,7 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using BrileRex;
 using JalvoVan.Framework;
@@ -53,19 +51,15 @@ public class MainWindowTests
         string groups = Path.Combine(Ui.AppPath, "group.cfg");
         var room = new System.Collections.Generic.Dictionary<string, object> { { "directChatId", "9" }, { "nickName", "모임" } };
         Common.Util.WriteList(groups, new System.Collections.Generic.List<object> { room });
-        // the tests' own disposed windows may still show under the title: take the new one
-        string[] before = Ui.XDo("search --onlyvisible --name \"BrileRex v2.7\"").Split('\n');
+        string[] before = Ui.Windows("BrileRex v2.7"), boxes = Ui.Windows("^Cancel$");
         Process app = Ui.Start();
         try
         {
-            string window = null;
-            for (int i = 0; window == null && i < 300; i++, Thread.Sleep(200))
-                window = Ui.XDo("search --onlyvisible --name \"BrileRex v2.7\"").Split('\n').Except(before).FirstOrDefault();
-            Assert.NotNull(window);
+            string window = Ui.NewWindow("BrileRex v2.7", before);
             File.Delete(groups);
             Ui.XDo("windowmove " + window + " 30 60");
             Ui.CloseWindow(window);
-            Assert.NotEqual("", Ui.XDo("search --sync --name ^Cancel$"));
+            Ui.NewWindow("^Cancel$", boxes);
             Assert.False(app.HasExited);
             Ui.XDo("key Return");
             Assert.True(app.WaitForExit(30000));

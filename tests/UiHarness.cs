@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -165,6 +166,27 @@ public static class Ui
             p.WaitForExit();
             return output;
         }
+    }
+
+    /// <summary>
+    /// The visible windows of the title (a regular expression).
+    /// </summary>
+    public static string[] Windows(string title)
+    {
+        return XDo("search --onlyvisible --name \"" + title + "\"").Split('\n');
+    }
+
+    /// <summary>
+    /// Waits (up to a minute) for a window of the title that is not among those before, and returns
+    /// it: the tests' own disposed windows may still show.
+    /// </summary>
+    public static string NewWindow(string title, string[] before)
+    {
+        string window = null;
+        for (int i = 0; window == null && i < 300; i++, Thread.Sleep(200))
+            window = Windows(title).Except(before).FirstOrDefault();
+        Assert.NotNull(window);
+        return window;
     }
 
     /// <summary>
