@@ -19,8 +19,7 @@ public class FirstStart : IDisposable
     {
         File.Delete(Path.Combine(Ui.AppPath, "config.cfg"));
         Config.Load(Path.Combine(Ui.AppPath, "Server.xml"));
-        Relay = Process.Start(new ProcessStartInfo("python3", "\"" + Net.Repo("stubs/relay.py") + "\" " + Config.PROXY_SERVER_PORT) { UseShellExecute = false, RedirectStandardOutput = true });
-        Relay.StandardOutput.ReadLine(); // "relay on ..."
+        Relay = Net.StandIn("stubs/relay.py", "" + Config.PROXY_SERVER_PORT);
         App = Ui.Start();
         Task<string> registered = Relay.StandardOutput.ReadLineAsync();
         Assert.True(registered.Wait(60000), "BrileRex did not register with the relay");

@@ -1,5 +1,6 @@
 // Raw HTTP over loopback for the server tests, and the repository's paths.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -51,6 +52,17 @@ public static class Net
     public static string Text(byte[] answer)
     {
         return Encoding.UTF8.GetString(Body(answer));
+    }
+
+    /// <summary>
+    /// Starts a stand-in script of the repository with python3 and waits for its first line
+    /// ("... on ...").
+    /// </summary>
+    public static Process StandIn(string script, string args)
+    {
+        Process p = Process.Start(new ProcessStartInfo("python3", "\"" + Repo(script) + "\" " + args) { UseShellExecute = false, RedirectStandardOutput = true });
+        p.StandardOutput.ReadLine();
+        return p;
     }
 
     /// <summary>

@@ -14,11 +14,7 @@ public class TalkService : IDisposable
     {
         int port = Net.FreePort();
         Url = "http://127.0.0.1:" + port;
-        ProcessStartInfo info = new ProcessStartInfo("python3", "\"" + Net.Repo("stubs/talk/talk.py") + "\" " + port + " \"" + DataFile + "\"");
-        info.UseShellExecute = false;
-        info.RedirectStandardOutput = true;
-        process = Process.Start(info);
-        process.StandardOutput.ReadLine();
+        process = Net.StandIn("stubs/talk/talk.py", port + " \"" + DataFile + "\"");
     }
 
     /// <summary>

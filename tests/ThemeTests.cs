@@ -194,10 +194,9 @@ public class ThemeTests
     public void ADroppedProjectIsBuiltAndTheAnswerShown()
     {
         int port = Net.FreePort();
-        Process service = Process.Start(new ProcessStartInfo("python3", "\"" + Net.Repo("stubs/themebuild.py") + "\" " + port + " " + NewFolder("themebuild")) { UseShellExecute = false, RedirectStandardOutput = true });
+        Process service = Net.StandIn("stubs/themebuild.py", port + " " + NewFolder("themebuild"));
         try
         {
-            service.StandardOutput.ReadLine(); // "themebuild on ..."
             Ui.Run(form =>
             {
                 MainForm.Config.THEME_BUILD_URL = "http://127.0.0.1:" + port;
