@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using BrileRex;
 using JalvoVan.Framework;
@@ -87,7 +88,21 @@ public class ChatTests : IClassFixture<TalkService>
             form.StopPolling();
             MainForm.Config.TALK_URL = talk.Url;
             Common.Util.mChatID = "2001";
-            typeof(MainForm).GetMethod("PollingRefreshChatRoom", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+            // On its own thread, as the polling thread runs it, which must leave the window to the UI thread.
+            Exception error = null;
+            Thread poll = new Thread(() =>
+            {
+                try { typeof(MainForm).GetMethod("PollingRefreshChatRoom", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null); }
+                catch (Exception e) { error = e; }
+            });
+            System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                poll.Start();
+                Ui.Until(() => !poll.IsAlive);
+            }
+            finally { System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = false; }
+            Assert.Null(error);
             XFormsControl badge = Ui.Window(form).All("BADGE");
             Assert.True(badge.Visible());
             Assert.Equal("2", badge.Value());
@@ -154,6 +169,18 @@ public class ChatTests : IClassFixture<TalkService>
             Ui.Field<ToolStripMenuItem>(form.mProfile, "imageSearchToolStripMenuItem").PerformClick();
             Ui.Until(() => File.ReadAllText(log).Contains("searchbyimage?image_url=" + Uri.EscapeDataString(talk.Url + "/img/u1004_full.png")));
             File.Delete(log);
+
+            // Save As has nothing to copy while a photo's download has failed: it asks for no name.
+            form.mProfile.SetPicture(talk.Url + "/img/none.png", "none");
+            Ui.Pump(1000);
+            System.Windows.Forms.Timer answer = Ui.AnswerMessageBox(form.mProfile, DialogResult.OK);
+            Ui.Field<ToolStripMenuItem>(form.mProfile, "saveAsToolStripMenuItem").PerformClick();
+            Assert.True(answer.Enabled);
+            answer.Stop();
+
+            // A one-to-one room from the talk service shows its member's photo and status too.
+            Ui.Click(form, Control(list, 0, "FriendPicture"));
+            Ui.Until(() => form.mProfile.Visible && Ui.Field<Label>(form.mProfile, "status_label").Text == "도윤 : 졸려~");
         });
     }
 }

@@ -200,9 +200,9 @@ public static class Ui
     }
 
     /// <summary>
-    /// Answers the next message box with the given button once it shows.
+    /// Answers the next message box with the given button once it shows; the timer stops then.
     /// </summary>
-    public static void AnswerMessageBox(Form owner, DialogResult answer)
+    public static System.Windows.Forms.Timer AnswerMessageBox(Form owner, DialogResult answer)
     {
         System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
         timer.Interval = 100;
@@ -219,5 +219,6 @@ public static class Ui
             }
         };
         timer.Start();
+        return timer;
     }
 }

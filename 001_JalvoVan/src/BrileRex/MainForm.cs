@@ -81,7 +81,11 @@ namespace BrileRex
             base.OnResize(e);
             
             this.Width = 276;
-            mHeightWindow = this.Height;
+            // 최소화된 창의 높이는 기억하지 않는다.
+            if (FormWindowState.Minimized != this.WindowState)
+            {
+                mHeightWindow = this.Height;
+            }
             if (mWindow != null)
             {
                 Panel panel = (Panel)mWindow.NativeView();
@@ -807,8 +811,12 @@ namespace BrileRex
         /// </summary>
         private void OnMove(object sender, EventArgs e)
         {
-            mLeftWindow = this.Left;
-            mTopWindow = this.Top;        
+            // 최소화된 창의 위치는 기억하지 않는다.
+            if (FormWindowState.Minimized != this.WindowState)
+            {
+                mLeftWindow = this.Left;
+                mTopWindow = this.Top;
+            }
 
             if (mProfile != null)
             {
@@ -978,7 +986,8 @@ namespace BrileRex
                 mNewMessage = 0;
                 mNewAlertMessage = 0;
 
-                this.RefreshBadge(total);
+                // polling 스레드에서 UI 를 바꿀 때는 UI 스레드로 넘긴다.
+                this.Invoke((MethodInvoker)delegate { this.RefreshBadge(total); });
                 return; // 메시지 없음
             }
 
@@ -993,7 +1002,7 @@ namespace BrileRex
 
             if (total > 0 && total > mNewAlertMessage)
             {
-                notifyIcon1.ShowBalloonTip(1, "카톡", "메시지가 도착하였습니다.", ToolTipIcon.None);
+                this.Invoke((MethodInvoker)delegate { notifyIcon1.ShowBalloonTip(1, "카톡", "메시지가 도착하였습니다.", ToolTipIcon.None); });
                 mNewAlertMessage = total;
             }
 
@@ -1003,44 +1012,50 @@ namespace BrileRex
                 Dictionary<string, object> obj = (Dictionary<string, object>)chatList[i];
                 if (obj["chatId"].ToString().Equals(Common.Util.mChatID))
                 {
-                    if (bRefresh)
+                    this.Invoke((MethodInvoker)delegate
                     {
-                        JalvoVan.Framework.XFormsWindow w = (JalvoVan.Framework.XFormsWindow)mWindow.All("Page");
-                        if (w != null)
+                        if (bRefresh)
                         {
-                            JalvoVan.Framework.XFormsControl rf = w.All("REFRESH");
-                            if (rf != null)
+                            JalvoVan.Framework.XFormsWindow w = (JalvoVan.Framework.XFormsWindow)mWindow.All("Page");
+                            if (w != null)
                             {
-                                rf.DispatchEvent("OnClick");
+                                JalvoVan.Framework.XFormsControl rf = w.All("REFRESH");
+                                if (rf != null)
+                                {
+                                    rf.DispatchEvent("OnClick");
+                                }
                             }
                         }
-                    }
+                    });
 
                     int count = (int)obj["newMessageCount"];
-                    this.RefreshBadge(total - count);
+                    this.Invoke((MethodInvoker)delegate { this.RefreshBadge(total - count); });
                     mNewMessage = total - count;
                     mNewAlertMessage = mNewMessage;
                     return;
                 }
             }
 
-            this.RefreshBadge(total);
-            if (Common.Util.mChatID.Equals("Tab2"))
+            this.Invoke((MethodInvoker)delegate
             {
-                JalvoVan.Framework.XFormsWindow w = (JalvoVan.Framework.XFormsWindow)mWindow.All("Page");
-                if (w != null)
+                this.RefreshBadge(total);
+                if (Common.Util.mChatID.Equals("Tab2"))
                 {
-                    JalvoVan.Framework.XFormsControl rf = w.All("REFRESH");
-                    if (rf != null)
+                    JalvoVan.Framework.XFormsWindow w = (JalvoVan.Framework.XFormsWindow)mWindow.All("Page");
+                    if (w != null)
                     {
-                        if (total > mNewMessage)
+                        JalvoVan.Framework.XFormsControl rf = w.All("REFRESH");
+                        if (rf != null)
                         {
-                            rf.DispatchEvent("OnClick");
-                            mNewMessage = total;
+                            if (total > mNewMessage)
+                            {
+                                rf.DispatchEvent("OnClick");
+                                mNewMessage = total;
+                            }
                         }
                     }
                 }
-            }
+            });
         }
 
         private void OnBalloonTipClicked(object sender, EventArgs e)

@@ -2,7 +2,8 @@
  * Shows one photo enlarged, with a name-and-status caption, placed to the left of a given screen
  * point. SetPicture and SetChatPicture look for a cached file under the application's temp folder.
  * When the file is missing and a URL is given, they store the URL, id and target path in fields
- * and start a background thread that downloads to that path and then points the picture box at it.
+ * and start a background thread with them that downloads to that path and then, on the UI thread,
+ * points the picture box at it if that photo is still the one on show.
  * Otherwise they show the cached file or a placeholder. The stored fields later drive the
  * right-click menu, and SetXY records the anchor that OnVisibleChanged reapplies.
  */
@@ -26,7 +27,7 @@ namespace BrileRex
         }
         /// <summary>
         /// URL, id and local path of the photo on show; set by SetPicture or SetChatPicture and
-        /// read by the download thread, Save As and Image Search.
+        /// read by Save As and Image Search.
         /// </summary>
         string mUrl;
         string mID;
@@ -53,10 +54,8 @@ namespace BrileRex
                     mID = id;
                     mPath = path;
 
-                    // DownloadThread reads the fields rather than taking arguments, so they must
-                    // be set before Start; returning here leaves the picture box unchanged until
-                    // the download finishes.
-                    Thread th = new Thread(DownloadThread);
+                    // Returning here leaves the picture box unchanged until the download finishes.
+                    Thread th = new Thread(() => DownloadThread(url, id, path));
                     th.Start();
 					return;
 				}
@@ -85,7 +84,7 @@ namespace BrileRex
                     mID = id;
                     mPath = path;
 
-                    Thread th = new Thread(DownloadThread);
+                    Thread th = new Thread(() => DownloadThread(url, id, path));
                     th.Start();
                     return;
                 }
@@ -99,12 +98,18 @@ namespace BrileRex
             mPath = path;
         }
 
-        private void DownloadThread()
+        private void DownloadThread(string url, string id, string path)
         {
-             // Reads mUrl, mID and mPath as they stand when the thread runs, so a later SetPicture
-             // call before this point changes what is fetched.
-             Common.Util.DownloadFile(mUrl, mID, mPath);
-             pic.ImageLocation = mPath;
+             Common.Util.DownloadFile(url, id, path);
+             // On the UI thread, through the main window, whose handle exists even before this form
+             // is shown; a later SetPicture may have put another photo on show meanwhile.
+             MainForm.Log.m_main.Invoke((MethodInvoker)delegate
+             {
+                 if (path.Equals(mPath))
+                 {
+                     pic.ImageLocation = path;
+                 }
+             });
         }
 
         public void SetStatus( string name, string s )
@@ -171,20 +176,25 @@ namespace BrileRex
 
         private void OnSaveAs(object sender, EventArgs e)
         {
-          
-            SaveFileDialog fileDlg = new SaveFileDialog();
-            // The suggested name is always the id plus .jpg, whatever format the cached file has.
-            fileDlg.FileName = mID + ".jpg";
-            fileDlg.Title = "Save Image as...";
-            fileDlg.Filter = "JPG file (*.jpg)|*.jpg";
-            fileDlg.FilterIndex = 1;
-            if (fileDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            // Nothing to save before a photo is set or while its download is running or has failed.
+            if (mPath == null || File.Exists(mPath) == false)
                 return;
 
-            FileInfo fi = new FileInfo(mPath);         
-            // Copies the file at mPath, which may be a placeholder image, overwriting any existing
-            // file of the chosen name.
-            fi.CopyTo(fileDlg.FileName,true);
+            using (SaveFileDialog fileDlg = new SaveFileDialog())
+            {
+                // The suggested name is always the id plus .jpg, whatever format the cached file has.
+                fileDlg.FileName = mID + ".jpg";
+                fileDlg.Title = "Save Image as...";
+                fileDlg.Filter = "JPG file (*.jpg)|*.jpg";
+                fileDlg.FilterIndex = 1;
+                if (fileDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return;
+
+                FileInfo fi = new FileInfo(mPath);         
+                // Copies the file at mPath, which may be a placeholder image, overwriting any existing
+                // file of the chosen name.
+                fi.CopyTo(fileDlg.FileName,true);
+            }
         }
 
         private void OnMouseClick(object sender, MouseEventArgs e)

@@ -216,6 +216,8 @@ namespace JalvoVan.IxneLio
                 {
                     Dictionary<string, object> member = (Dictionary<string, object>)members[0];
                     data["profileImageUrl"] = member["profileImageUrl"];
+                    data["fullProfileImageUrl"] = member["fullProfileImageUrl"];
+                    data["statusMessage"] = member["statusMessage"];
                     data["nickName"] = member["nickName"];
                     data["userId"] = member["userId"];
 
@@ -283,6 +285,12 @@ namespace JalvoVan.IxneLio
             try
             {
                 vX = CX["lastUpdatedAt"].ToString();
+            }
+            catch (Exception)
+            {
+            }
+            try
+            {
                 vY = CY["lastUpdatedAt"].ToString();
             }
             catch (Exception)
@@ -716,8 +724,8 @@ namespace JalvoVan.IxneLio
 
             // Downloads run off the UI thread so binding is not delayed; each finished image
             // triggers a list redraw.
-            Thread download = new Thread(new ThreadStart(DownloadThread));
-            download.Start();
+            Thread download = new Thread(new ParameterizedThreadStart(DownloadThread));
+            download.Start(mDownloadList);
         }
 
         /// <summary>
@@ -732,17 +740,19 @@ namespace JalvoVan.IxneLio
         }
 
         /// <summary>
-        /// Works through mDownloadList in order. A non-null result from MImageManager.Download
+        /// Works through the mDownloadList of the refresh that started it, in order, so a later
+        /// refresh's new list is left alone. A non-null result from MImageManager.Download
         /// refreshes and redraws the list. A failure is logged and the loop moves on to the next
         /// image.
         /// </summary>
-        private void DownloadThread()
+        private void DownloadThread(object list)
         {
-            for (int i = 0; i < mDownloadList.Count; i++)
+            List<string[]> downloadList = (List<string[]>)list;
+            for (int i = 0; i < downloadList.Count; i++)
             {
                 try
                 {
-                    string[] info = mDownloadList[i];
+                    string[] info = downloadList[i];
                     string filename = MImageManager.Download(info[0], info[1], info[2]);
                     if (filename != null)
                     {
@@ -1002,8 +1012,8 @@ namespace JalvoVan.IxneLio
 
             mRepeat.DataProvider(mChatListItems);
 
-            Thread download = new Thread(new ThreadStart(DownloadThread));
-            download.Start();
+            Thread download = new Thread(new ParameterizedThreadStart(DownloadThread));
+            download.Start(mDownloadList);
         }
 
         /// <summary>
@@ -1056,6 +1066,8 @@ namespace JalvoVan.IxneLio
 
                 Dictionary<string, object> member = (Dictionary<string, object>)members[0];
                 data["profileImageUrl"] = member["profileImageUrl"];
+                data["fullProfileImageUrl"] = member["fullProfileImageUrl"];
+                data["statusMessage"] = member["statusMessage"];
                 data["nickName"] = member["nickName"];
                 data["userId"] = member["userId"];
 
