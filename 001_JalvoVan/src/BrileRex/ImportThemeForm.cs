@@ -163,10 +163,18 @@ namespace BrileRex
         {
             MainForm.Log.m_main.SuspendPolling();
 
-            Cursor.Current = Cursors.WaitCursor;
-            if (this.ADBPullList() == true)
+            try
             {
-                this.ADBPullAPK();
+                Cursor.Current = Cursors.WaitCursor;
+                if (this.ADBPullList() == true)
+                {
+                    this.ADBPullAPK();
+                }
+            }
+            catch (Exception ex)
+            {
+                // 가져오기가 실패하면 그 까닭을 보이고, 폴링과 버튼은 아래에서 되살린다
+                this.InvokeMsg(ex.Message);
             }
 
             Cursor.Current = Cursors.Arrow;
@@ -182,7 +190,14 @@ namespace BrileRex
             ImportDoneCallback delegateCallback = new ImportDoneCallback(ImportDoneInvoke);
             Object[] objArray = new Object[1];
             objArray[0] = msg;
-            this.Invoke(delegateCallback, objArray);
+            try
+            {
+                this.Invoke(delegateCallback, objArray);
+            }
+            catch (InvalidOperationException)
+            {
+                // 가져오는 중에 창이 닫혔다(ObjectDisposedException 포함): 가져오기는 끝까지 한다
+            }
         }
 
         private delegate void ImportDoneCallback(string strMsg);
@@ -207,7 +222,14 @@ namespace BrileRex
             Object[] objArray = new Object[2];
             objArray[0] = value;
             objArray[1] = max;
-            this.Invoke(delegateCallback, objArray);
+            try
+            {
+                this.Invoke(delegateCallback, objArray);
+            }
+            catch (InvalidOperationException)
+            {
+                // 가져오는 중에 창이 닫혔다(ObjectDisposedException 포함): 가져오기는 끝까지 한다
+            }
         }
 
         private delegate void ImportProgressCallback(int value, int max);
