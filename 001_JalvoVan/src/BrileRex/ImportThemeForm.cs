@@ -395,7 +395,7 @@ namespace BrileRex
             }
             catch (Exception)
             {
-                return;
+                // res/color 가 없는 테마: 풀어낼 파일이 없다
             }
 
             // Drawable 파일 풀어
@@ -413,7 +413,7 @@ namespace BrileRex
             }
             catch (Exception)
             {
-                return;
+                // res/drawable 이 없는 테마: 풀어낼 파일이 없다
             }
 
             Util.WriteTextToFile(Path.AppPath + @"/theme/xprint.cmd", sb.ToString());
@@ -529,7 +529,7 @@ namespace BrileRex
             }
             catch (Exception)
             {
-                return;
+                // 고른 drawable-hdpi 폴더가 없는 테마: 나머지 파일은 그대로 복사한다
             }
 
             // 그림파일 복사 Part2
@@ -550,7 +550,7 @@ namespace BrileRex
             }
             catch (Exception)
             {
-                return;
+                // res/drawable 이 없는 테마
             }
 
             // Color 파일 복사
@@ -570,7 +570,7 @@ namespace BrileRex
             }
             catch (Exception)
             {
-                return;
+                // res/color 가 없는 테마
             }
 
             // Drawable 파일 복사
