@@ -600,6 +600,11 @@ namespace BrileRex
         private Hashtable ParseResource(string strRes)
         {
             Hashtable h = new Hashtable();
+            // 리소스가 하나도 없는 덤프(aapt 가 읽지 못한 파일 등)
+            if (strRes.IndexOf("config 0") == -1)
+            {
+                return h;
+            }
 
             string config0 = Http.Config.GetSubString(strRes, "config 0", "config 1").Trim();
             if (!config0.StartsWith("resource"))
@@ -607,7 +612,7 @@ namespace BrileRex
                 config0 = config0.Substring(config0.IndexOf("\n") + 1).Trim();
             }
             int n1 = strRes.IndexOf("config 1");
-            strRes = strRes.Substring(n1);
+            strRes = strRes.Substring(Math.Max(n1, 0)); // 없는 구역(-1)이면 그대로 둔다
 
             string config1 = Http.Config.GetSubString(strRes, "config 1", "type 2").Trim();
             if (!config1.StartsWith("resource"))
@@ -615,7 +620,7 @@ namespace BrileRex
                 config1 = config1.Substring(config1.IndexOf("\n") + 1).Trim();
             }
             int n2 = strRes.IndexOf("type 2");
-            strRes = strRes.Substring(n2);
+            strRes = strRes.Substring(Math.Max(n2, 0));
 
             string config2 = Http.Config.GetSubString(strRes, "config 0", "type 3").Trim();
             if (!config2.StartsWith("resource"))
@@ -623,7 +628,7 @@ namespace BrileRex
                 config2 = config2.Substring(config2.IndexOf("\n") + 1).Trim();
             }
             int n3 = strRes.IndexOf("type 3");
-            strRes = strRes.Substring(n3);
+            strRes = strRes.Substring(Math.Max(n3, 0));
 
             string config3 = strRes.Substring(strRes.IndexOf("config 0") + "config 0".Length).Trim();
             if (!config3.StartsWith("resource"))
