@@ -731,7 +731,7 @@ namespace BrileRex
             for (int i = 0; i < stringList.Count; i++)
             {
                 NameValue nv = (NameValue)stringList[i];
-                sb.Append(string.Format("    <string name=\"{0}\">{1}</string>\r\n", nv.NAME, nv.VALUE));
+                sb.Append(string.Format("    <string name=\"{0}\">{1}</string>\r\n", nv.NAME, System.Security.SecurityElement.Escape(nv.VALUE)));
             }
             sb.Append(postfix);
             Util.WriteTextToFile(strPath + target + @"/res/values/strings.xml", sb.ToString(), "UTF-8");
