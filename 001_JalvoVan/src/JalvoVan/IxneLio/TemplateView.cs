@@ -73,8 +73,11 @@ namespace JalvoVan.IxneLio
 				{
 					//1.템플릿 정보 가져오기 
 					pack = GetPackageInfo(dinfo.Name, dinfo.FullName);
-					//2.템플릿 feed에 첨부
-					mPackageList.Add( pack );
+					//2.템플릿 feed에 첨부 (정보를 읽지 못한 폴더는 뺀다)
+					if( pack != null )
+					{
+						mPackageList.Add( pack );
+					}
 				}
 			
 				for( int i=0;i<mPackageList.Count;i++ )
@@ -90,7 +93,7 @@ namespace JalvoVan.IxneLio
 		/// <summary>
 		/// Get Application Version, Android theme name, title 
 		/// </summary>
-		/// <returns></returns>
+		/// <returns>null when the manifest or strings file is missing or malformed</returns>
 		Dictionary<string, object> GetPackageInfo( string dir, string path )
 		{
 			Dictionary<string, object> pack = new Dictionary<string, object>();
@@ -183,6 +186,7 @@ namespace JalvoVan.IxneLio
 			}
 			catch( Exception )
 			{
+				return null;
 			}
 
 			return pack;
