@@ -40,10 +40,11 @@ public class ThemeTests
 
     /// <summary>
     /// The phone's storage (the folder ADB_PHONE names) with th.lst naming the theme APK, and that
-    /// APK unless left out: aapt packs two drawables, two colors (one a color file, as theme APKs
-    /// have: without res/color the import writes no xprint.cmd and stops) and two strings.
+    /// APK unless left out: aapt packs two drawables, two colors (one a color file) and three strings
+    /// (one with markup characters). A plain theme has only its default drawable and its strings: no
+    /// res/color, no colors and no drawable-hdpi.
     /// </summary>
-    static void MakePhone(bool withApk)
+    static void MakePhone(bool withApk, bool plain = false)
     {
         string phone = NewFolder("phone"), src = NewFolder("apk");
         Directory.CreateDirectory(phone + "/sdcard/podpang");
@@ -60,8 +61,14 @@ public class ThemeTests
             b.Save(src + "/res/drawable-hdpi-v4/bg_main.png", ImageFormat.Png);
         }
         File.WriteAllText(src + "/AndroidManifest.xml", "<manifest package=\"com.test.theme.blue\"/>");
-        File.WriteAllText(src + "/res/values/strings.xml", "<resources><string name=\"app_name\">테마앱</string><string name=\"theme_title\">파란 테마</string></resources>");
+        File.WriteAllText(src + "/res/values/strings.xml", "<resources><string name=\"app_name\">테마앱</string><string name=\"theme_title\">파란 테마</string><string name=\"tagline\">Kim\\'s sky &amp; sea &lt;3</string></resources>");
         File.WriteAllText(src + "/res/values/colors.xml", "<resources><color name=\"title_color\">#ff336699</color></resources>");
+        if (plain)
+        {
+            Directory.Delete(src + "/res/color", true);
+            Directory.Delete(src + "/res/drawable-hdpi-v4", true);
+            File.Delete(src + "/res/values/colors.xml");
+        }
         if (withApk)
         {
             Process aapt = Process.Start(new ProcessStartInfo("aapt", "package -M " + src + "/AndroidManifest.xml -S " + src + "/res -F " + phone + Apk) { UseShellExecute = false });
@@ -146,6 +153,37 @@ public class ThemeTests
         XmlDocument color = new XmlDocument();
         color.Load(Template + "res/color/text_color.xml");
         Assert.Equal("item", color.DocumentElement.FirstChild.Name);
+        XmlDocument values = new XmlDocument();
+        values.Load(Template + "res/values/strings.xml");
+        Assert.Equal("Kim's sky & sea <3", values.SelectSingleNode("/resources/string[@name='tagline']").InnerText);
+    }
+
+    [Fact]
+    public void AThemeWithoutColorsOrHdpiPicturesIsImported()
+    {
+        MakePhone(true, true);
+        Ui.Run(form => Import(form));
+        Assert.True(File.Exists(Template + "res/drawable/icon.png"));
+        XmlDocument manifest = new XmlDocument();
+        manifest.Load(Template + "AndroidManifest.xml");
+        Assert.Equal("com.test.theme.blue", manifest.DocumentElement.GetAttribute("package"));
+        Assert.Contains("<string name=\"theme_title\">파란 테마</string>", File.ReadAllText(Template + "res/values/strings.xml"));
+    }
+
+    [Fact]
+    public void ClosingTheImportWhileItRunsLetsItFinish()
+    {
+        MakePhone(true);
+        Ui.Run(form =>
+        {
+            Ui.Click(form, Ui.Window(form).All("THEME_IMPORT_BTN"));
+            Ui.Until(() => form.mImportThemeForm != null && form.mImportThemeForm.Visible);
+            Ui.Field<Button>(form.mImportThemeForm, "btnImport").PerformClick();
+            form.mImportThemeForm.Close();
+            System.Threading.Thread import = Ui.Field<System.Threading.Thread>(form.mImportThemeForm, "mImportThread");
+            Ui.Until(() => !import.IsAlive, 60000);
+        });
+        Assert.True(File.Exists(Template + "AndroidManifest.xml"));
     }
 
     [Fact]
@@ -165,6 +203,9 @@ public class ThemeTests
         Ui.Run(form =>
         {
             Import(form);
+            // an import that stopped before the manifest leaves a folder that is no template
+            Directory.CreateDirectory(Theme("template/com.test.theme.half/res/values"));
+            File.Copy(Theme("proto/strings.xml"), Theme("template/com.test.theme.half/res/values/strings.xml"));
             XFormsAppWindow w = OpenThemeMaker(form);
             Assert.Equal("패키지이름 : com.test.theme.blue", w.All("capPackage").Value());
             // Debian's aapt can't give the APK android:versionCode or versionName (no android.jar).
