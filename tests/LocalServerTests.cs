@@ -73,6 +73,20 @@ public class LocalServerTests : IClassFixture<FirstStart>
     }
 
     [Fact]
+    public void RepeatedParameterKeepsTheLastValue()
+    {
+        string phone = "011" + DateTime.Now.Ticks % 100000000;
+        Assert.Equal("{\"result\":\"1\"}", Net.Text(Net.Get(port, "/config?phone=" + phone + "&androidip=1+2+3+4&version=1&version=2")));
+        Assert.Equal("2", Column(phone, "AndroidVer"));
+
+        // a form posted to a URL whose query has the same field
+        string form = "phone=" + phone + "&androidip=1+2+3+5";
+        Assert.Equal("{\"result\":\"1\"}", Net.Text(Net.Send(port, "POST /config?phone=" + phone + " HTTP/1.1\r\nHost: 127.0.0.1\r\n"
+            + "Content-Type: application/x-www-form-urlencoded\r\nContent-Length: " + form.Length + "\r\nConnection: close\r\n\r\n" + form)));
+        Assert.Equal("1.2.3.5", Column(phone, "RecentIP"));
+    }
+
+    [Fact]
     public void ConfigWithoutPhoneFails()
     {
         Assert.Equal("{\"result\":\"-1\"}", Net.Text(Net.Get(port, "/config?androidip=1+2+3+4")));

@@ -49,7 +49,7 @@ namespace Http
 					
 					string key = headerLine.Substring( 0, pos3 ).Trim();
 					string val = headerLine.Substring( pos3 + 1 ).Trim();
-					reqHeader.Add( key, val );
+					reqHeader[ key ] = val;
 				}
 				
 				pos1 = pos2 + 1;
@@ -86,12 +86,12 @@ namespace Http
 				string[] substrs = reqAddr.Split( '&' );
 				foreach( string substr in substrs )
 				{
-					string[] param = substr.Split( '=' );
+					string[] param = substr.Split( new char[] { '=' }, 2 );
 					if( param.Length == 2 )
 					{
 						string key = param[0].Trim();
 						string val = param[1].Trim();
-						reqParam.Add( key, System.Web.HttpUtility.UrlDecode( val, Encoding.UTF8 ) );
+						reqParam[ key ] = System.Web.HttpUtility.UrlDecode( val, Encoding.UTF8 );
 					}
 				}
 			}
@@ -104,13 +104,13 @@ namespace Http
 			string[] substrs = postData.Split( '&' );
 			foreach( string substr in substrs )
 			{
-				string[] param = substr.Split( '=' );
+				string[] param = substr.Split( new char[] { '=' }, 2 );
 				if( param.Length == 2 )
 				{
 					string key = param[0].Trim();
 					string val = param[1].Trim();
 
-					reqParam.Add( key, System.Web.HttpUtility.UrlDecode( val, Encoding.UTF8 ) );
+					reqParam[ key ] = System.Web.HttpUtility.UrlDecode( val, Encoding.UTF8 );
 				}
 			}
 		}
