@@ -49,7 +49,7 @@ public class LocalServerTests : IClassFixture<FirstStart>
             SqliteCommand cmd = c.CreateCommand();
             cmd.CommandText = "SELECT " + column + " FROM User WHERE PhoneNumber = @p";
             cmd.Parameters.AddWithValue("@p", phone);
-            return (string)cmd.ExecuteScalar();
+            return cmd.ExecuteScalar() as string;
         }
     }
 
@@ -84,6 +84,26 @@ public class LocalServerTests : IClassFixture<FirstStart>
         Assert.Equal("{\"result\":\"1\"}", Net.Text(Net.Send(port, "POST /config?phone=" + phone + " HTTP/1.1\r\nHost: 127.0.0.1\r\n"
             + "Content-Type: application/x-www-form-urlencoded\r\nContent-Length: " + form.Length + "\r\nConnection: close\r\n\r\n" + form)));
         Assert.Equal("1.2.3.5", Column(phone, "RecentIP"));
+    }
+
+    [Fact]
+    public void PhonesRegisteringAtOnceKeepTheirOwnRows()
+    {
+        // one phone through the relay, the other on the local port, at the same time
+        string stamp = "" + DateTime.Now.Ticks % 1000000;
+        Task relayed = Task.Run(() =>
+        {
+            for (int i = 0; i < 10; i++)
+                Net.Get(start.Config.PROXY_SERVER_PORT, "/" + start.Pin + "/config?phone=021" + stamp + i + "&androidip=10+0+0+1&version=1");
+        });
+        for (int i = 0; i < 10; i++)
+            Net.Get(port, "/config?phone=022" + stamp + i + "&androidip=10+0+0+2&version=1");
+        relayed.Wait();
+        for (int i = 0; i < 10; i++)
+        {
+            Assert.Equal("10.0.0.1", Column("021" + stamp + i, "RecentIP"));
+            Assert.Equal("10.0.0.2", Column("022" + stamp + i, "RecentIP"));
+        }
     }
 
     [Fact]

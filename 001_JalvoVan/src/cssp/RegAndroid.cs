@@ -72,7 +72,7 @@ public class RegAndroid : _Base
 					string sqlUpdate = "UPDATE User SET AndroidVer='"+SqlText(request.Param["version"])+"', installId='"+SqlText(installId)
 										+"', RecentIP = '"+ip1+"."+ip2+"."+ip3+"."+ip4
 										+"', RecentConnTime = '" + DateTime.Now.AddHours(9) + "'"
-										+" WHERE PhoneNumber='"+SqlText(server.androidPhone)+"'";
+										+" WHERE PhoneNumber='"+SqlText(request.Param["phone"])+"'";
 
 					server.userTable.Update( sqlUpdate );
 				}
