@@ -46,7 +46,7 @@ namespace Http
             //@header
             //@contents
             //---------------------------------------
-            resDate = DateTime.Now.ToUniversalTime().ToString( "ddd, d MMM yyyy HH:mm:ss", CultureInfo.InvariantCulture ) + " GMT";
+            resDate = DateTime.Now.ToUniversalTime().ToString( "ddd, dd MMM yyyy HH:mm:ss", CultureInfo.InvariantCulture ) + " GMT";
             
             resHeader = "Date: " + resDate + "\r\n"
                       + "Server: jalvoVan Web Server/0.34 (Win32)\r\n"
