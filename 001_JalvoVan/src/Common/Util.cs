@@ -450,12 +450,16 @@ namespace Common
         static private int GetParentProcess(int Id)
         {
             int parentPid = 0;
-            using (ManagementObject mo = new ManagementObject("win32_process.handle='" + Id.ToString() + "'"))
+            try
             {
-                mo.Get();
-                parentPid = Convert.ToInt32(mo["ParentProcessId"]);
+                using (ManagementObject mo = new ManagementObject("win32_process.handle='" + Id.ToString() + "'"))
+                {
+                    mo.Get();
+                    parentPid = Convert.ToInt32(mo["ParentProcessId"]);
 
+                }
             }
+            catch (Exception) { } // a process that has ended or denies access is nobody's child here
             return parentPid;
         }
 
