@@ -959,6 +959,7 @@ namespace Common
                 m_req.Method = "GET";
                 m_req.Accept = "image/gif, image/x-xbitmap, image/jpeg, image/pjpeg, application/x-ms-application, application/vnd.ms-xpsdocument, application/xaml+xml, application/x-ms-xbap, application/x-shockwave-flash, application/vnd.ms-excel, application/vnd.ms-powerpoint, application/msword, */*";
                 m_req.Headers.Add("Accept-Encoding", "gzip, deflate");
+                m_req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                 m_req.Headers.Add("UA-CPU", "x86");
                 m_req.Headers.Add("Accept-Language", "ko");
                 m_req.UserAgent = "Mozilla/4.0 (compatible; MSIE 7.0; Windows NT 6.0; SLCC1; .NET CLR 2.0.50727; InfoPath.2; .NET CLR 3.5.21022; .NET CLR 3.5.30729; .NET CLR 3.0.30618)";
