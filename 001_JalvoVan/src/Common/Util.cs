@@ -1087,7 +1087,7 @@ namespace Common
             string result = "";
             try
             {
-                ASCIIEncoding encoder = new ASCIIEncoding();
+                UTF8Encoding encoder = new UTF8Encoding();
                 byte[] data = encoder.GetBytes(dataString);
                 result = Convert.ToBase64String(data, 0, data.Length);
             }
@@ -1104,7 +1104,7 @@ namespace Common
             try
             {
                 byte[] data = Convert.FromBase64String(dataString);
-                ASCIIEncoding decoder = new ASCIIEncoding();
+                UTF8Encoding decoder = new UTF8Encoding();
                 result = decoder.GetString(data, 0, data.Length);
             }
             catch (Exception) { }
