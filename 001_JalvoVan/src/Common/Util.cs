@@ -51,6 +51,9 @@ namespace Common
         [DllImport("kernel32.dll")]
         static extern int ResumeThread(IntPtr hThread);
 
+        [DllImport("kernel32.dll")]
+        static extern bool CloseHandle(IntPtr hObject);
+
 
         public static string GetIP()
         {
@@ -298,7 +301,7 @@ namespace Common
 
             IntPtr ptr = Marshal.AllocHGlobal(len);
 
-            Marshal.StructureToPtr(obj, ptr, true);
+            Marshal.StructureToPtr(obj, ptr, false);
 
             Marshal.Copy(ptr, arr, 0, len);
 
@@ -536,6 +539,7 @@ namespace Common
                 }
 
                 SuspendThread(pOpenThread);
+                CloseHandle(pOpenThread);
             }
         }
 
@@ -556,6 +560,7 @@ namespace Common
                 }
 
                 ResumeThread(pOpenThread);
+                CloseHandle(pOpenThread);
             }
         }
 
