@@ -72,7 +72,7 @@ namespace Common
                         object oType = targetKey.GetValue(valueName, null);
                         if (oType == null)
                         {
-                            targetKey.SetValue(valueName, value,
+                            targetKey.SetValue(valueName, unchecked((int)Convert.ToInt64(value)),
                                 Microsoft.Win32.RegistryValueKind.DWord);
                         }
                         else
@@ -80,14 +80,14 @@ namespace Common
                             Microsoft.Win32.RegistryValueKind kind = targetKey.GetValueKind(valueName);
                             if (kind == Microsoft.Win32.RegistryValueKind.DWord)
                             {
-                                targetKey.SetValue(valueName, value,
+                                targetKey.SetValue(valueName, unchecked((int)Convert.ToInt64(value)),
                                     Microsoft.Win32.RegistryValueKind.DWord);
                             }
                             else if (kind == Microsoft.Win32.RegistryValueKind.Binary)
                             {
                                 // Stores the number as four little-endian bytes, so 0x12345678
                                 // becomes 78 56 34 12.
-                                uint number = (uint)value;
+                                uint number = unchecked((uint)Convert.ToInt64(value));
                                 byte[] bytes = new byte[4];
                                 bytes[0] = (byte)((number & 0x000000FF));
                                 bytes[1] = (byte)((number & 0x0000FF00) >>  8);
@@ -102,7 +102,7 @@ namespace Common
                             {
                                 // Stored as "x" followed by eight upper-case hex digits, so 255
                                 // becomes "x000000FF".
-                                targetKey.SetValue(valueName, "x" + ((uint)value).ToString("X8"));
+                                targetKey.SetValue(valueName, "x" + unchecked((uint)Convert.ToInt64(value)).ToString("X8"));
                             }
        
                         }
