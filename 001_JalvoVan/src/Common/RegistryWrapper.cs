@@ -27,11 +27,14 @@ namespace Common
                 return null;
             for (int i = 0; i < array.Length; i++)
             {
+                Microsoft.Win32.RegistryKey parentKey = targetKey;
                 targetKey = targetKey.OpenSubKey(array[i]);
+                parentKey.Close();
                 if (targetKey == null)
                     return null;
                 if (i == (array.Length - 1))
-                    return targetKey.GetValue(valueName, null, Microsoft.Win32.RegistryValueOptions.DoNotExpandEnvironmentNames);
+                    using (targetKey)
+                        return targetKey.GetValue(valueName, null, Microsoft.Win32.RegistryValueOptions.DoNotExpandEnvironmentNames);
             }
             return null;
         }
@@ -56,6 +59,7 @@ namespace Common
                 targetKey = targetKey.OpenSubKey(array[i], true);
                 if (targetKey == null)
                     targetKey = whereToCreate.CreateSubKey(array[i]);
+                whereToCreate.Close();
 
                 if (i == (array.Length - 1))
                 {
@@ -134,12 +138,15 @@ namespace Common
                 return;
             for (int i = 0; i < array.Length; i++)
             {
+                Microsoft.Win32.RegistryKey parentKey = targetKey;
                 targetKey = targetKey.OpenSubKey(array[i], true);
+                parentKey.Close();
                 if (targetKey == null)
                     return;
                 if (i == (array.Length - 1))
                     targetKey.DeleteValue(valueName, false);
             }
+            targetKey.Close();
         }
     }
 }
