@@ -157,6 +157,7 @@ namespace JalvoVan.Framework
                         current.Text(currentName, text);
                     }
                 }
+                return true;
             }
             catch (Exception exception)
             {
