@@ -50,7 +50,8 @@ namespace JalvoVan.Framework
             middle = '\0';
             last = '\0';
 
-            if (c - 44032 < 0)
+            // 한글 음절(가~힣, 11172자) 밖의 글자는 초성 자모만 찾는다.
+            if (c - 44032 < 0 || c - 44032 >= 11172)
             {
                 for (int i = 0; i < First.Length; i++)
                 {
