@@ -200,6 +200,7 @@ namespace JalvoVan.Framework
 			if (mRenderer == null)	mRenderer = new MRenderer();
 
 			if (mUIChanged) {
+				mRenderer.Clean();
 				OnDrawCached(g, mRenderer);
 				mUIChanged = false;
 			}
@@ -207,6 +208,7 @@ namespace JalvoVan.Framework
 			OnDraw(g);
 
 			OnDrawChildren(g);
+			g.Canvas().Dispose();
 			return bmp;
 		}
 
@@ -257,6 +259,8 @@ namespace JalvoVan.Framework
 		{
 			if (mLockDraw)	return;
 
+			int	offX = g.OffsetX();
+			int	offY = g.OffsetY();
 			try {
 				if (!IsVisible())	return;
 				// Culls by the style rectangle at the current graphics offset, skipping controls
@@ -305,8 +309,10 @@ namespace JalvoVan.Framework
 
 			} catch (Exception e) {
 				// Any exception in this control's drawing or its subtree is logged and not
-				// rethrown, so the caller goes on drawing the remaining siblings.
+				// rethrown, so the caller goes on drawing the remaining siblings; the offset goes
+				// back to where it was before this control, so they draw in their places.
 				MUtils.WriteLog("XFormsControl::Draw", e);
+				g.Offset(offX - g.OffsetX(), offY - g.OffsetY());
 			}
 		}
 
@@ -739,7 +745,7 @@ namespace JalvoVan.Framework
 			} else if (name.Equals("ref")) {
 				Ref(value);
 			} else if (name.Equals("redrawclip")) {
-				RedrawClip(!MUtils.ToBoolean(value));
+				RedrawClip(MUtils.ToBoolean(value));
 			} else if (Style().SetAttribute(name, value)) {
 				return true;
 			}
