@@ -361,8 +361,9 @@ namespace JalvoVan.Framework
                 return;
 
             int size = list.size();
-            // With destroyAll, children are destroyed from last to first before clearing; without
-            // it, they are dropped from the list but keep their parent link to this element.
+            // With destroyAll, children are destroyed from last to first before clearing and keep
+            // their parent link, which input still arriving for them follows to their window;
+            // without it, they are detached as RemoveChild does, so they can be appended again.
             if (destroyAll)
             {
                 for (int i = size - 1; i >= 0; i--)
@@ -370,6 +371,11 @@ namespace JalvoVan.Framework
                     XFormsElement child = list.get(i);
                     child.Destroy();
                 }
+            }
+            else
+            {
+                for (int i = 0; i < size; i++)
+                    list.get(i).Parent(null);
             }
             list.clear();
 
