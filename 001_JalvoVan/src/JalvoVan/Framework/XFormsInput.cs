@@ -50,7 +50,7 @@ namespace JalvoVan.Framework
 		{
             // The cast assumes OnCreateNative already ran, so this must follow OnCreate.
             TextBox inp = (TextBox)mView;
-            inp.Text = Value().ToString();
+            inp.Text = mValue.ToString();
 			inp.Font = new Font(Style().FontFamily, Style().FontSize);
 			inp.ForeColor = System.Drawing.Color.FromArgb((int)Style().Color);
 			// Multiline is read only here, so the "multiline" attribute must be set before
@@ -146,8 +146,8 @@ namespace JalvoVan.Framework
         }
 
         /// <summary>
-        /// Before the native view exists the value is only cached in mValue; it reaches the TextBox
-        /// only when mView is set.
+        /// Before the native view exists the value is only cached in mValue; OnInitialize then puts
+        /// it into the TextBox.
         /// </summary>
         public override void Value(object value)
 		{
