@@ -89,7 +89,7 @@ namespace JalvoVan.Framework
         }
         public void Reload()
         {
-            this.Load(Src());
+            this.Load(Src(), true);
         }
         /// <summary>
         /// Drops everything up to and including the first "../" and prefixes the application root;
@@ -253,19 +253,18 @@ namespace JalvoVan.Framework
             try
             {
                 // The old handler must hear ON_CLOSE before mWindowData is switched to the new
-                // screen.
-                if (mWindowData != null && mWindowData.mClassInstance != null)
+                // screen; a persistent screen loaded again stays, so its handler does not.
+                if (mWindowData != null && mWindowData.mClassInstance != null && !(mWindowData.mPersist && mWindowData.mSrc.Equals(path)))
                 {
                     DispatchEvent(MEvent.ON_CLOSE);
                 }
                 if (mWindowData != null && mWindowData.mPersist)
                 {
-                    // Loading the path that is already shown for a persistent screen sends
-                    // ON_RELOAD, and the exception with an empty message then jumps straight to
-                    // finally without being logged.
+                    // Loading the path that is already shown for a persistent screen keeps it:
+                    // the exception with an empty message jumps straight to finally without being
+                    // logged, and DispatchLoadEvent sends the screen ON_RELOAD once.
                     if (mWindowData.mSrc.Equals(path))
                     {
-                        DispatchEvent(MEvent.ON_RELOAD);
                         throw new Exception("");
                     }
                     // A persistent screen hands its current tree to OnCached(true) instead of
