@@ -1,7 +1,8 @@
 /*
  * Holds an ordered list of items and calls DataChanged on each registered consumer with a flag and
  * an item index, or -1 when the whole list changed. Filter builds a second list of accepted items,
- * which VisibleArray returns in place of the full list until a null filter clears it.
+ * which adding and removing keep in step and VisibleArray returns in place of the full list until
+ * a null filter clears it.
  */
 namespace JalvoVan.Framework {
     public class MDataProvider<T> {
@@ -22,6 +23,7 @@ namespace JalvoVan.Framework {
 		/// </summary>
 		private ArrayList<IDataConsumer> mConsumer = null;
 		private object mFilterValue;
+		private IDataFilter<T> mFilter;
 
 		public MDataProvider() 
 		{
@@ -60,9 +62,13 @@ namespace JalvoVan.Framework {
 		public void Add(T value)
 		{
 			mData.add(value);
-			// The index is that of the new item, always the last position, e.g. 3 after adding to
-			// three items.
-			DispatchConsumer(MDataProvider<T>.DATA_REBUILD, mData.size()-1);
+			if (mFiltered != null && mFilter.FilterData(mFilterValue, value))
+			{
+				mFiltered.add(value);
+			}
+			// The index is that of the new item in the visible list, always the last position, e.g.
+			// 3 after adding to three items, or -1 when the filter hides it.
+			DispatchConsumer(MDataProvider<T>.DATA_REBUILD, VisibleArray().LastIndexOf(value));
 		}
         
 		public T GetAt(int index)
@@ -92,7 +98,13 @@ namespace JalvoVan.Framework {
 
         public void RemoveAt(int index)
 		{
+			T value = mData.get(index);
 			mData.remove(index);
+			if (mFiltered != null)
+			{
+				index = mFiltered.IndexOf(value);
+				mFiltered.remove(value);
+			}
 			DispatchConsumer(MDataProvider<T>.DATA_REBUILD, index);
 		}
 
@@ -102,6 +114,11 @@ namespace JalvoVan.Framework {
 			if (index != -1)
 			{
 				mData.remove(index);
+				if (mFiltered != null)
+				{
+					index = mFiltered.IndexOf(value);
+					mFiltered.remove(value);
+				}
 				DispatchConsumer(MDataProvider<T>.DATA_REBUILD, index);
 			}			
 		}
@@ -109,6 +126,10 @@ namespace JalvoVan.Framework {
 		public void RemoveAll()
 		{
 			mData.clear();
+			if (mFiltered != null)
+			{
+				mFiltered.clear();
+			}
 			DispatchConsumer(MDataProvider<T>.DATA_CLEAN, -1);
 		}
 
@@ -127,6 +148,7 @@ namespace JalvoVan.Framework {
 		public void Filter(object value, IDataFilter<T> filter)
 		{
 			mFilterValue = value;
+			mFilter = filter;
 			if (filter == null) {
 				mFiltered = null;
 				DispatchConsumer(MDataProvider<T>.DATA_CLEAN, -1);
