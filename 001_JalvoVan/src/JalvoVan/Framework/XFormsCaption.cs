@@ -100,6 +100,7 @@ namespace JalvoVan.Framework
         public void DisableColor(uint value)
         {
             mDisableColor = value;
+            UIChanged();
         }
         /// <summary>
         /// Measures the label wrapped to the display width with unlimited height on the window's
@@ -211,9 +212,9 @@ namespace JalvoVan.Framework
             // each line getting its own row.
             Rect r3 = MUtils.AlignedRect(Style().TextAlign, rect, textWidth, lineHeight * lineCount);
 
-            int left = 0;
+            int left = rect.left;
             int top = r3.top;
-            int right = w;
+            int right = rect.right;
             int bottom = r3.top + lineHeight;
             // Keeps only the horizontal alignment bits, because each line is aligned inside its
             // own row height.
