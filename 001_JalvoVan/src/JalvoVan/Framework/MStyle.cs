@@ -230,6 +230,7 @@ namespace JalvoVan.Framework
 				case 7: LayoutWidth = MUtils.ToFloat(value); break;
 				case 8: LayoutHeight = MUtils.ToFloat(value); break;
 
+				case 11: MarginLeft = MarginTop = MarginRight = MarginBottom = (byte)MUtils.ToCoord(value); break;
 				case 12: MarginLeft = (byte)MUtils.ToCoord(value); break;
 				case 13: MarginTop = (byte)MUtils.ToCoord(value); break;
 				case 14: MarginRight = (byte)MUtils.ToCoord(value); break;
@@ -237,6 +238,7 @@ namespace JalvoVan.Framework
 
 				case 21: BorderColor = MUtils.ToColor(value); break;
 
+				case 31: PaddingLeft = PaddingTop = PaddingRight = PaddingBottom = (byte)MUtils.ToCoord(value); break;
 				case 32: PaddingLeft = (byte)MUtils.ToCoord(value); break;
 				case 33: PaddingTop = (byte)MUtils.ToCoord(value); break;
 				case 34: PaddingRight = (byte)MUtils.ToCoord(value); break;
