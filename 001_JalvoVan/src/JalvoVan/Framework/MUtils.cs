@@ -166,15 +166,15 @@ namespace JalvoVan.Framework
 			}
 			else if( isLandscape )
 			{
-				outRect.left = 0;
 				outRect.right = outRect.width();
+				outRect.left = 0;
 				outRect.top = ( outRect.height() - ( int )( cyImage / proportion1 ) ) >> 1;
 				outRect.bottom = outRect.top + ( int )( cyImage / proportion1 );
 			}
 			else
 			{
-				outRect.top = 0;
 				outRect.bottom = outRect.height();
+				outRect.top = 0;
 				outRect.left = ( outRect.width() - ( int )( cxImage / proportion2 ) ) >> 1;
 				outRect.right = outRect.left + ( int )( cxImage / proportion2 );
 			}
