@@ -118,32 +118,39 @@ public class ChatTests : IClassFixture<TalkService>
             XFormsRepeat rooms = OpenChatList(form);
             Rect r = ((XFormsControl)rooms.ChildAt(0)).WindowRect(null);
             int x = r.left + 100, y = r.top + 20;
-            Ui.Touch(form, MotionEvent.ACTION_DOWN, x, y);
-            Ui.Touch(form, MotionEvent.ACTION_UP, x, y);
-            Ui.Touch(form, MotionEvent.ACTION_DBLCLICK, x, y);
-            Ui.Until(() => Ui.Page(form).Src().EndsWith("form/Chat.jalsafen"));
-            XFormsRepeat list = (XFormsRepeat)Ui.Page(form).All("List");
-            Assert.Equal(7, list.ChildCount());
-            Assert.Equal("도윤", Ui.Window(form).All("TitleLabel").Value());
+            // The room's pictures are drawn from the UI thread as they arrive.
+            System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                Ui.Touch(form, MotionEvent.ACTION_DOWN, x, y);
+                Ui.Touch(form, MotionEvent.ACTION_UP, x, y);
+                Ui.Touch(form, MotionEvent.ACTION_DBLCLICK, x, y);
+                Ui.Until(() => Ui.Page(form).Src().EndsWith("form/Chat.jalsafen"));
+                XFormsRepeat list = (XFormsRepeat)Ui.Page(form).All("List");
+                Assert.Equal(7, list.ChildCount());
+                Assert.Equal("도윤", Ui.Window(form).All("TitleLabel").Value());
 
-            // day, text, own text, voice, day, photo, emoticon
-            Assert.Equal("어제 사진 보내줄게", Text(list, 1, "FriendMessage"));
-            Assert.Equal("한도윤", Text(list, 1, "FriendName"));
-            Assert.Equal(50, ((XFormsControl)list.ChildAt(1)).Style().Height);
-            Assert.Equal("응 고마워! 기다릴게", Text(list, 2, "MyMessage"));
-            Assert.Equal("00:01:05", Text(list, 3, "FriendMessage"));
+                // day, text, own text, voice, day, photo, emoticon
+                Assert.Equal("어제 사진 보내줄게", Text(list, 1, "FriendMessage"));
+                Assert.Equal("한도윤", Text(list, 1, "FriendName"));
+                Assert.Equal(50, ((XFormsControl)list.ChildAt(1)).Style().Height);
+                Assert.Equal("응 고마워! 기다릴게", Text(list, 2, "MyMessage"));
+                Assert.Equal("00:01:05", Text(list, 3, "FriendMessage"));
 
-            XFormsControl photo = Control(list, 5, "FriendMedia");
-            Assert.True(photo.Visible());
-            Assert.Equal(120, photo.Style().Width);
-            Assert.Equal(90, photo.Style().Height);
-            Assert.Equal(50 + 90 - 10, ((XFormsControl)list.ChildAt(5)).Style().Height);
-            Ui.Until(() => File.Exists(Path.Combine(Ui.AppPath, photo.Value().ToString())));
+                XFormsControl photo = Control(list, 5, "FriendMedia");
+                Assert.True(photo.Visible());
+                Assert.Equal(120, photo.Style().Width);
+                Assert.Equal(90, photo.Style().Height);
+                Assert.Equal(50 + 90 - 10, ((XFormsControl)list.ChildAt(5)).Style().Height);
+                Ui.Until(() => File.Exists(Path.Combine(Ui.AppPath, photo.Value().ToString())));
+                Ui.Pump(300);
 
-            XFormsControl emot = Control(list, 6, "FriendMedia");
-            Assert.Equal("img/emot/1110001.emot_001.gif", emot.Value());
-            Assert.Equal(124, emot.Style().Width);
-            Assert.Equal("안녕", Text(list, 6, "FriendMessage"));
+                XFormsControl emot = Control(list, 6, "FriendMedia");
+                Assert.Equal("img/emot/1110001.emot_001.gif", emot.Value());
+                Assert.Equal(124, emot.Style().Width);
+                Assert.Equal("안녕", Text(list, 6, "FriendMessage"));
+            }
+            finally { System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = false; }
         });
     }
 

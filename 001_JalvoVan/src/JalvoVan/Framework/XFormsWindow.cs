@@ -260,11 +260,16 @@ namespace JalvoVan.Framework
                 }
                 if (mWindowData != null && mWindowData.mPersist)
                 {
-                    // Loading the path that is already shown for a persistent screen keeps it:
-                    // the exception with an empty message jumps straight to finally without being
-                    // logged, and DispatchLoadEvent sends the screen ON_RELOAD once.
+                    // Loading the path that is already shown for a persistent screen keeps it and
+                    // sends ON_RELOAD once: here, or with dispathLoad from DispatchLoadEvent in
+                    // finally. The exception with an empty message jumps straight to finally
+                    // without being logged.
                     if (mWindowData.mSrc.Equals(path))
                     {
+                        if (!dispathLoad)
+                        {
+                            DispatchEvent(MEvent.ON_RELOAD);
+                        }
                         throw new Exception("");
                     }
                     // A persistent screen hands its current tree to OnCached(true) instead of

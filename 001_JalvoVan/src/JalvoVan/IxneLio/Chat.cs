@@ -138,15 +138,29 @@ namespace JalvoVan.IxneLio
             return path;
         }
 
+        /// <summary>
+        /// Downloads the pictures of the list; each one that arrives has the room rebound and drawn
+        /// on the UI thread. A failure (the window gone meanwhile) is logged.
+        /// </summary>
         private void DownloadThread()
         {
-            foreach (string[] info in mDownloadList)
+            try
             {
-                if (MImageManager.Download(info[0], info[1], info[2]) != null)
+                foreach (string[] info in mDownloadList)
                 {
-                    mRepeat.Refresh();
-                    mRepeat.Redraw();
+                    if (MImageManager.Download(info[0], info[1], info[2]) != null)
+                    {
+                        MainForm.Log.m_main.Invoke((System.Windows.Forms.MethodInvoker)delegate
+                        {
+                            mRepeat.Refresh();
+                            mRepeat.Redraw();
+                        });
+                    }
                 }
+            }
+            catch (Exception e)
+            {
+                MUtils.WriteLog("Download", e);
             }
         }
     }

@@ -742,7 +742,7 @@ namespace JalvoVan.IxneLio
         /// <summary>
         /// Works through the mDownloadList of the refresh that started it, in order, so a later
         /// refresh's new list is left alone. A non-null result from MImageManager.Download
-        /// refreshes and redraws the list. A failure is logged and the loop moves on to the next
+        /// refreshes and redraws the list on the UI thread. A failure is logged and the loop moves on to the next
         /// image.
         /// </summary>
         private void DownloadThread(object list)
@@ -756,8 +756,12 @@ namespace JalvoVan.IxneLio
                     string filename = MImageManager.Download(info[0], info[1], info[2]);
                     if (filename != null)
                     {
-                        mRepeat.Refresh();
-                        mRepeat.Redraw();
+                        // The list is rebound and drawn on the UI thread, not beside its painting.
+                        BrileRex.MainForm.Log.m_main.Invoke((System.Windows.Forms.MethodInvoker)delegate
+                        {
+                            mRepeat.Refresh();
+                            mRepeat.Redraw();
+                        });
                     }
                 }
                 catch (Exception e)
