@@ -27,6 +27,12 @@ namespace JalvoVan.Framework
 
 		public void		Clean()
 		{
+			// A recorded brush (a group's texture brush) is the renderer's: it goes with its command.
+			for (int i = 0; i < mCommands.size(); i++)
+			{
+				BrushCommand	command = mCommands.get(i) as BrushCommand;
+				if (command != null)	command.mBrush.Dispose();
+			}
 			mCommands.clear();
 			mNext = null;
 			mNextItem = null;
@@ -143,7 +149,7 @@ namespace JalvoVan.Framework
 		private class BrushCommand : Command
 		{
 			private Rectangle	mRect;
-			private Brush		mBrush;
+			public Brush		mBrush;
 
 			public BrushCommand(Rect rect, Brush brush)
 			{
