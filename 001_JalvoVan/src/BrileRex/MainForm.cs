@@ -1012,6 +1012,7 @@ namespace BrileRex
                 Dictionary<string, object> obj = (Dictionary<string, object>)chatList[i];
                 if (obj["chatId"].ToString().Equals(Common.Util.mChatID))
                 {
+                    int count = (int)obj["newMessageCount"];
                     this.Invoke((MethodInvoker)delegate
                     {
                         if (bRefresh)
@@ -1026,10 +1027,8 @@ namespace BrileRex
                                 }
                             }
                         }
+                        this.RefreshBadge(total - count);
                     });
-
-                    int count = (int)obj["newMessageCount"];
-                    this.Invoke((MethodInvoker)delegate { this.RefreshBadge(total - count); });
                     mNewMessage = total - count;
                     mNewAlertMessage = mNewMessage;
                     return;
