@@ -211,6 +211,7 @@ namespace SServer
         {
             lock (this)
             {
+                if (watcher != null) watcher.Dispose();
                 try
                 {
                     DirectoryInfo dir = new DirectoryInfo(this.TSPath);
@@ -289,6 +290,7 @@ namespace SServer
                 string outOfReader = process.StandardError.ReadToEnd();
                 Program.Log.WriteLine(outOfReader);
                 process.WaitForExit();
+                process.Close();
 
                 var i = outOfReader.IndexOf("Duration:");
                 var j = outOfReader.IndexOf(',', i + 10);

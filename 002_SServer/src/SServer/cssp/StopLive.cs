@@ -15,7 +15,7 @@ namespace SServer.cssp
                     ms.Quit();
                     ms.DeleteTS_DirBat();
             }
-            Response.AddHeader("HTTP/1.1 500 OK.");
+            Response.AddHeader("HTTP/1.1 200 OK");
             Response.WriteHeader();
             Response.Close();
             Response.Close();

@@ -50,7 +50,7 @@ namespace SServer.cssp
             {
                 string tempFile = Server.TempPath() + "/" + Guid.NewGuid().ToString() + ".jpg";
                 string tempFileW = Common.Path.MapPath("/ffmpegs.exe");
-                string args = "-i \"@SRC@\" -s 48x48 -an -ss 00:00:03 -an -vframes 1 -y \"@DST@\"";
+                string args = "-i \"@SRC@\" -s " + width + "x" + height + " -an -ss 00:00:03 -an -vframes 1 -y \"@DST@\"";
                 args = args.Replace("@SRC@", src.Replace("\"", ""));
                 args = args.Replace("@DST@", tempFile);
 
@@ -64,6 +64,7 @@ namespace SServer.cssp
                 process.StartInfo.FileName = tempFileW;
                 process.Start();
                 process.WaitForExit();
+                process.Close();
 
                 targetFile = tempFile;
             }
