@@ -258,6 +258,7 @@ namespace BrileRex
 
 			ps.Start();
 			ps.WaitForExit();
+			ps.Close();
 
 
             string strMsg = Util.GetTextFromFile(Path.AppPath + @"/theme/ret").Trim();
@@ -319,6 +320,7 @@ namespace BrileRex
 
 			ps.Start();
 			ps.WaitForExit();
+			ps.Close();
 
             string strMsg = Util.GetTextFromFile(Path.AppPath + @"/theme/ret").Trim();
             InvokeMsg(strMsg);
@@ -347,6 +349,7 @@ namespace BrileRex
 
             ps.Start();
             ps.WaitForExit();
+            ps.Close();
         }
 
         private string ImportAPK_AAPT(string fpath, string apk_path, string target)
@@ -366,6 +369,7 @@ namespace BrileRex
 
             ps.Start();
             ps.WaitForExit();
+            ps.Close();
 
             string resource_path = Path.AppPath + @"/theme/temp/" + target + @"/resoureces.txt";
             string resource = Util.GetTextFromFile(resource_path, "UTF-8");
@@ -434,6 +438,7 @@ namespace BrileRex
 
             ps.Start();
             ps.WaitForExit();
+            ps.Close();
         }
 
         private bool ImportAPK_MakeFolder(string fpath, string apk_path, string target)

@@ -157,6 +157,7 @@ namespace BrileRex
             // Waiting for the script to exit ensures the archive is finished before SendProjectZip
             // uploads it.
             CallP.WaitForExit();
+            CallP.Close();
         }
 
         public void SendProjectZip(String fpath)
@@ -172,6 +173,7 @@ namespace BrileRex
 
             string message = "";
             message = Common.Util.HttpPostUpload(MainForm.Config.THEME_BUILD_URL + "/uproj.php?id=" + strGuid, fpath, strGuid, "zip");
+            File.Delete(fpath);
             // Any reply other than "Success", after trimming, ends the method without showing
             // anything.
             if (message.Trim().Equals("Success"))

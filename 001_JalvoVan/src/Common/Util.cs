@@ -338,7 +338,8 @@ namespace Common
             if (str == null || str.Length <= 0)
                 return (new String[0]);
 
-            int idx = str.Trim().IndexOf(" ");
+            str = str.Trim();
+            int idx = str.IndexOf(" ");
             if (idx == -1)
             {
                 return (new String[] { str });
@@ -772,6 +773,7 @@ namespace Common
         public static string HttpPostUpload(string url, string strFilePath, string user_id, string attachment_type)
         {
             System.IO.Stream writer = null;
+            FileStream fStream = null;
             string result = "";
 
             try
@@ -806,7 +808,7 @@ namespace Common
                 byte[] headerbytes = enc.GetBytes(nextFormData + body + body2 + fileheader);
                 byte[] endbytes = enc.GetBytes(endBoundary);
 
-                FileStream fStream = fInfo.OpenRead();
+                fStream = fInfo.OpenRead();
                 BinaryReader br = new BinaryReader(fStream);
                 byte[] buf = new byte[204800];
 
@@ -881,6 +883,7 @@ namespace Common
             {
                 if (m_sr != null)
                     m_sr.Close();
+                if (fStream != null) fStream.Close();
             }
 
             return "";
@@ -1020,10 +1023,11 @@ namespace Common
 
         public static void WriteHashtable(string path, Hashtable h)
         {
+            System.IO.FileStream fs = null;
             try
             {
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter ser = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write);
+                fs = new System.IO.FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write);
                 System.IO.StreamWriter sw = new System.IO.StreamWriter(fs);
 
                 ser.Serialize(sw.BaseStream, h);
@@ -1037,10 +1041,15 @@ namespace Common
             {
                 string err = ex.Message;
             }
+            finally
+            {
+                if (fs != null) fs.Close();
+            }
         }
 
         public static Hashtable ReadHashtable(string path)
         {
+            System.IO.FileStream fs = null;
             try
             {
                 System.IO.FileInfo fi = new System.IO.FileInfo(path);
@@ -1049,7 +1058,7 @@ namespace Common
                     return null;
                 }
 
-                System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 System.IO.StreamReader sw = new System.IO.StreamReader(fs);
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bs = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 
@@ -1063,6 +1072,10 @@ namespace Common
             catch (Exception ex)
             {
                 string err = ex.Message;
+            }
+            finally
+            {
+                if (fs != null) fs.Close();
             }
 
             return null;
@@ -1125,7 +1138,7 @@ namespace Common
                 m_req = (HttpWebRequest)WebRequest.Create(url);
                 m_req.Timeout = 5000;
                 m_req.Method = "GET";
-                m_req.UserAgent = "User-Agent: Mozilla/4.0 (compatiable; MSIE 7.0; Windows NT 5.0; .NET CLR 2.0.50727)";
+                m_req.UserAgent = "Mozilla/4.0 (compatiable; MSIE 7.0; Windows NT 5.0; .NET CLR 2.0.50727)";
 
                 HttpWebResponse result = (HttpWebResponse)m_req.GetResponse();
 
@@ -1179,7 +1192,7 @@ namespace Common
             {
                 m_req = (HttpWebRequest)WebRequest.Create(url);
                 m_req.Method = "GET";
-                m_req.UserAgent = "User-Agent: Mozilla/4.0 (compatiable; MSIE 7.0; Windows NT 5.0; .NET CLR 2.0.50727)";
+                m_req.UserAgent = "Mozilla/4.0 (compatiable; MSIE 7.0; Windows NT 5.0; .NET CLR 2.0.50727)";
 
                 HttpWebResponse result = (HttpWebResponse)m_req.GetResponse();
 
@@ -1225,10 +1238,11 @@ namespace Common
 
         public static void WriteList(string path, List<object> h)
         {
+            System.IO.FileStream fs = null;
             try
             {
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter ser = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write);
+                fs = new System.IO.FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write);
                 System.IO.StreamWriter sw = new System.IO.StreamWriter(fs);
 
                 ser.Serialize(sw.BaseStream, h);
@@ -1242,10 +1256,15 @@ namespace Common
             {
                 string err = ex.Message;
             }
+            finally
+            {
+                if (fs != null) fs.Close();
+            }
         }
 
         public static List<object> ReadList(string path)
         {
+            System.IO.FileStream fs = null;
             try
             {
                 System.IO.FileInfo fi = new System.IO.FileInfo(path);
@@ -1254,7 +1273,7 @@ namespace Common
                     return null;
                 }
 
-                System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 System.IO.StreamReader sw = new System.IO.StreamReader(fs);
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bs = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 
@@ -1268,6 +1287,10 @@ namespace Common
             catch (Exception ex)
             {
                 string err = ex.Message;
+            }
+            finally
+            {
+                if (fs != null) fs.Close();
             }
 
             return null;
