@@ -24,6 +24,7 @@ public class MediaServer
         File.WriteAllText(Path.Combine(Folder, "noext"), "x");
         Process ffmpeg = Process.Start("ffmpeg", "-loglevel error -f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine -t 22 -c:v libx264 -pix_fmt yuv420p -c:a aac -y \"" + Path.Combine(Folder, "v.mp4") + "\"");
         ffmpeg.WaitForExit();
+        Process.Start("ffmpeg", "-loglevel error -f lavfi -i testsrc=size=320x240:rate=25 -t 6 -c:v libx264 -pix_fmt yuv420p -colorspace bt709 -color_primaries bt709 -color_trc bt709 -y \"" + Path.Combine(Folder, "c.mp4") + "\"").WaitForExit();
 
         Thread t = new Thread(() => SServer.Program.start(new[] { Common.Path.AppPath, "" + Port, Folder, "1234" }));
         t.IsBackground = true;
@@ -97,5 +98,13 @@ public class MediaServerTests : IClassFixture<MediaServer>
         Assert.False(Directory.Exists(Common.Path.MapPath("/temp/t1")));
         for (int i = 0; i < 150 && Ffmpegs("t1").Length > 0; i++) Thread.Sleep(100);
         Assert.Empty(Ffmpegs("t1"));
+    }
+
+    [Fact]
+    public void AVideoWithColourTagsGetsItsPlaylist()
+    {
+        // ffmpeg describes it as "yuv420p(tv, bt709, progressive), 320x240": commas inside the brackets
+        Assert.Contains("/t2-1.ts", Net.Text(Net.Get(m.Port, "/live.cssp?file=/c.mp4&id=t2")));
+        Net.Get(m.Port, "/stoplive.cssp");
     }
 }

@@ -307,6 +307,8 @@ namespace SServer
                 {
                     var s = GetSubString(outOfReader, "Video:", "\n");
                     Program.Log.WriteLine(s);
+                    // commas inside brackets, as in yuv420p(tv, bt709, progressive), are no field bounds
+                    s = System.Text.RegularExpressions.Regex.Replace(s, @"\([^)]*\)", "");
 
                     i = s.IndexOf(',', 0);
                     i = s.IndexOf(',', i + 1);
