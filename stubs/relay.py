@@ -11,7 +11,7 @@ import socketserver
 import sys
 import threading
 
-pcs = {}  # PIN -> (socket file, lock, event set when the PC is gone)
+pcs = {}  # PIN -> (read file, write file, lock, event set when the PC is gone)
 
 
 def read_answer(f):

@@ -1,4 +1,4 @@
-// B5 to B8: the chat list, unread polling, a chat room and the photo viewer, against the talk-service
+// The chat list, unread polling, a chat room and the photo viewer, against the talk-service
 // stand-in.
 using System;
 using System.IO;

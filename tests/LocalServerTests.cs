@@ -1,4 +1,4 @@
-// B3 and B4: a first start of BrileRex.exe (no config.cfg yet): the PIN in the title, the local HTTP
+// A first start of BrileRex.exe (no config.cfg yet): the PIN in the title, the local HTTP
 // server on SERVER_PORT with its pages and the User table, and the client to the stand-in relay on
 // PROXY_SERVER_PORT (both ports from Server.xml).
 using System;

@@ -1,4 +1,4 @@
-// B1, B2 and B9: the main window, its tray menu, the second-start message, the friend list, and the
+// The main window, its tray menu, the second-start message, the friend list, and the
 // window's place and group chats kept by a close.
 using System;
 using System.Collections;

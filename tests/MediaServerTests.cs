@@ -1,4 +1,4 @@
-// P1-P6: PCVServer's pages on a running media server (SServer.Program.start), with Debian's ffmpeg as
+// PCVServer's pages on a running media server (SServer.Program.start), with Debian's ffmpeg as
 // ffmpegs.exe and the xdg-open stand-in first on PATH.
 using System;
 using System.Diagnostics;
@@ -7,7 +7,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using Xunit;
 
@@ -22,8 +21,7 @@ public class MediaServer
         Directory.CreateDirectory(Folder);
         using (Bitmap b = new Bitmap(200, 100)) b.Save(Path.Combine(Folder, "pic.png"), ImageFormat.Png);
         File.WriteAllText(Path.Combine(Folder, "noext"), "x");
-        Process ffmpeg = Process.Start("ffmpeg", "-loglevel error -f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine -t 22 -c:v libx264 -pix_fmt yuv420p -c:a aac -y \"" + Path.Combine(Folder, "v.mp4") + "\"");
-        ffmpeg.WaitForExit();
+        Process.Start("ffmpeg", "-loglevel error -f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine -t 22 -c:v libx264 -pix_fmt yuv420p -c:a aac -y \"" + Path.Combine(Folder, "v.mp4") + "\"").WaitForExit();
         Process.Start("ffmpeg", "-loglevel error -f lavfi -i testsrc=size=320x240:rate=25 -t 6 -c:v libx264 -pix_fmt yuv420p -colorspace bt709 -color_primaries bt709 -color_trc bt709 -y \"" + Path.Combine(Folder, "c.mp4") + "\"").WaitForExit();
 
         Thread t = new Thread(() => SServer.Program.start(new[] { Common.Path.AppPath, "" + Port, Folder, "1234" }));

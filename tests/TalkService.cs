@@ -24,8 +24,7 @@ public class TalkService : IDisposable
     public void Pair(Hashtable extra = null)
     {
         File.Copy(Net.Repo("stubs/talk/talk-data.json"), DataFile, true);
-        Process phone = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Ui.AppPath, "PairedPhone.exe") + "\" " + Url + " \"" + Ui.AppPath + "\"") { UseShellExecute = false });
-        phone.WaitForExit();
+        Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Ui.AppPath, "PairedPhone.exe") + "\" " + Url + " \"" + Ui.AppPath + "\"") { UseShellExecute = false }).WaitForExit();
         if (extra == null) return;
         string path = Path.Combine(Ui.AppPath, "config.cfg");
         Hashtable config = Common.Util.ReadHashtable(path);

@@ -1,4 +1,4 @@
-// B10 and B11: the theme import from the phone (ImportThemeForm, theme/*.cmd) and the theme maker
+// The theme import from the phone (ImportThemeForm, theme/*.cmd) and the theme maker
 // (ProjectThemeForm, TemplateView, the build through the stand-in theme-build service).
 using System;
 using System.Diagnostics;
