@@ -273,8 +273,6 @@ namespace BrileRex
 
         private void ADBPullAPK()
         {
-            string strTemplatePath = Path.MapPath(@"/theme/import/");
-            string strProtoPath = Path.MapPath(@"/theme/template/");
             string strListPath = Path.MapPath(@"/theme/") + @"th.lst";
             string strList = Util.GetTextFromFile(strListPath).Trim();
             if (!strList.Equals(""))
@@ -284,7 +282,7 @@ namespace BrileRex
 
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    string apk_fpath = arr[i].ToString().Trim();
+                    string apk_fpath = arr[i].Trim();
                     if (apk_fpath.IndexOf('"') == -1)
                     {
                         string apk_filename = apk_fpath.Substring(apk_fpath.LastIndexOf("/") + 1).Replace("-1.apk", ".apk").Replace("-2.apk", ".apk").Replace("-3.apk", ".apk").Replace("-1.zip", ".apk").Replace("-2.zip", ".apk").Replace("-3.zip", ".apk");
@@ -372,8 +370,7 @@ namespace BrileRex
             ps.Close();
 
             string resource_path = Path.AppPath + @"/theme/temp/" + target + @"/resoureces.txt";
-            string resource = Util.GetTextFromFile(resource_path, "UTF-8");
-            return resource;
+            return Util.GetTextFromFile(resource_path, "UTF-8");
         }
 
         private void ImportAPK_AXMLPrinter2(string fpath, string apk_path, string target)
@@ -540,12 +537,10 @@ namespace BrileRex
             // 그림파일 복사 Part2
             try
             {
-                string p = "";
-                p = Path.AppPath + @"/theme/temp/" + target + @"/res/drawable";
+                string p = Path.AppPath + @"/theme/temp/" + target + @"/res/drawable";
                 DirectoryInfo di = new DirectoryInfo(p);
                 FileInfo[] fes = di.GetFiles("*.png");
-                string path = "";
-                path = strPath + target + @"/res/drawable/";
+                string path = strPath + target + @"/res/drawable/";
 
                 foreach (FileInfo fe in fes)
                 {

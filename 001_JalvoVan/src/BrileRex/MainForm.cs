@@ -71,7 +71,7 @@ namespace BrileRex
         {
             mWindow = new JalvoVan.Framework.XFormsAppWindow(mContext);
             mWindow.Load("form/Main.jalsafen");
-            this.Controls.Add((Control)mWindow.NativeView());
+            this.Controls.Add(mWindow.NativeView());
 
             InitializeComponent();
         }
@@ -134,12 +134,9 @@ namespace BrileRex
             }
             if (mAddress != null)
             {
-                string a = (string)mAddress["a"];
-                string s = (string)mAddress["s"];
-                string ua = (string)mAddress["ua"];
-                Config.AD_A = a;
-                Config.AD_S = s;
-                Config.AD_UA = ua;
+                Config.AD_A = (string)mAddress["a"];
+                Config.AD_S = (string)mAddress["s"];
+                Config.AD_UA = (string)mAddress["ua"];
 
                 StartPolling(); // polling 시작
 
@@ -498,7 +495,7 @@ namespace BrileRex
             chat["lastUpdatedAt"] = lastUpdatedAt;
             chat["localMessage"] = r["lastMessage"].ToString();
                        
-            bool a = false;
+            bool found = false;
             lock (this)
             {
                 for (int i = 0; i < Log.m_main.mGroupChatList.Count; i++)
@@ -508,11 +505,11 @@ namespace BrileRex
                     {
                         Log.m_main.mGroupChatList.Remove(cr);
                         Log.m_main.mGroupChatList.Add(chat);
-                        a = true;
+                        found = true;
                         break;
                     }
                 }
-                if (a == false)
+                if (found == false)
                 {
                     Log.m_main.mGroupChatList.Add(chat); // 처음 채팅한 채팅방이면 추가
                 }
@@ -752,8 +749,7 @@ namespace BrileRex
             StopServer(); // 로컬 서버 멈춤
             StopPolling(); // polling 멈춤
 
-            Process currentProcess = Process.GetCurrentProcess();
-            Common.Util.KillProcess(currentProcess.Id);
+            Common.Util.KillProcess(Process.GetCurrentProcess().Id);
         }
 
         /// <summary>

@@ -150,8 +150,7 @@ namespace BrileRex
             
             // The script gets three quoted arguments: the zip tool folder, the output path without
             // extension, and the project folder.
-            String args = string.Format("\"{0}\" \"{1}\" \"{2}\"", strZip, strTemp, strPath);
-            CallP.StartInfo.Arguments = args;
+            CallP.StartInfo.Arguments = string.Format("\"{0}\" \"{1}\" \"{2}\"", strZip, strTemp, strPath);
 
             CallP.Start();
             // Waiting for the script to exit ensures the archive is finished before SendProjectZip
@@ -162,17 +161,14 @@ namespace BrileRex
 
         public void SendProjectZip(String fpath)
         {
-            Guid newGuid = Guid.NewGuid();
-
-            String strGuid = newGuid.ToString();
+            String strGuid = Guid.NewGuid().ToString();
             ZipProject(fpath, strGuid);
 
             // The upload expects the script to have written its output as the GUID plus ".zip"
             // inside the temp folder.
             fpath = Common.Path.MapPath("/temp/") + strGuid + ".zip";
 
-            string message = "";
-            message = Common.Util.HttpPostUpload(MainForm.Config.THEME_BUILD_URL + "/uproj.php?id=" + strGuid, fpath, strGuid, "zip");
+            string message = Common.Util.HttpPostUpload(MainForm.Config.THEME_BUILD_URL + "/uproj.php?id=" + strGuid, fpath, strGuid, "zip");
             File.Delete(fpath);
             // Any reply other than "Success", after trimming, ends the method without showing
             // anything.
