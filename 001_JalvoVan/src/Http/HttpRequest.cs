@@ -56,7 +56,6 @@ namespace Http
 			}
 
 			// parse http request-line
-			string reqMethod = "";
 			
 			// Process "HTTP/#.# ...."
 			int pos = requestLine.IndexOf( "HTTP/" );
@@ -65,7 +64,6 @@ namespace Http
 			requestLine = requestLine.Trim();
 			pos = requestLine.IndexOf( ' ' );
 			if( pos == -1 ) throw new Exception( "ERROR : Http header parsing error!" );
-			reqMethod = requestLine.Substring( 0, pos ).Trim();
 			
 			string reqAddr = requestLine.Substring( pos + 1 );
 			

@@ -65,7 +65,6 @@ public class RegAndroid : _Base
 				}
 				
 				//개인정보 db 갱신
-				DataTable table;
 
 				lock(server.userTable)
 				{

@@ -37,7 +37,7 @@ public class _Base
 	{
 		try
 		{
-			server = (Server)p.session.server;
+			server = p.session.server;
 			session = p.session;
 			request = p.request;
 			response = p.response;
@@ -77,7 +77,6 @@ public class _Factory
 		if( pos != -1 )
 		{
 			strTarget = name.Substring( 0, pos );
-			string ext = name.Substring( pos + 1 );
 		}
 		
 		if( strTarget == "/config" )

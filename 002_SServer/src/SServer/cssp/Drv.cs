@@ -24,8 +24,7 @@ namespace SServer.cssp
 			Response.AddHeader ("");
 			Response.WriteHeader ();
 
-			var arrDirInfo = DriveInfo.GetDrives ();
-			foreach (var dirInfo in arrDirInfo) {
+			foreach (var drive in DriveInfo.GetDrives ()) {
 				string label ="";
                 string letter = "";
                 DriveType type = DriveType.Unknown;
@@ -34,14 +33,14 @@ namespace SServer.cssp
                 long sizeFree = 0;
                 try
                 {
-                    letter = dirInfo.Name;
-                    ready = dirInfo.IsReady;
-                    type = dirInfo.DriveType;
+                    letter = drive.Name;
+                    ready = drive.IsReady;
+                    type = drive.DriveType;
                     if (ready)
                     {
-                        label = dirInfo.VolumeLabel.Replace(" ", "_");
-                        size = dirInfo.TotalSize;
-                        sizeFree = dirInfo.AvailableFreeSpace;
+                        label = drive.VolumeLabel.Replace(" ", "_");
+                        size = drive.TotalSize;
+                        sizeFree = drive.AvailableFreeSpace;
                     }
                 }
                 catch (Exception) { }

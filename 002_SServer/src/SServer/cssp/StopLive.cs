@@ -18,7 +18,6 @@ namespace SServer.cssp
             Response.AddHeader("HTTP/1.1 200 OK");
             Response.WriteHeader();
             Response.Close();
-            Response.Close();
         }
     }
 }

@@ -49,7 +49,7 @@ namespace SServer.cssp
                 ext == "divx" || ext == "flv" || ext == "m4v" || ext == "asf" || ext == "mpg" || ext == "rmvb")
             {
                 string tempFile = Server.TempPath() + "/" + Guid.NewGuid().ToString() + ".jpg";
-                string tempFileW = Common.Path.MapPath("/ffmpegs.exe");
+                string ffmpegPath = Common.Path.MapPath("/ffmpegs.exe");
                 string args = "-i \"@SRC@\" -s " + width + "x" + height + " -an -ss 00:00:03 -an -vframes 1 -y \"@DST@\"";
                 args = args.Replace("@SRC@", src.Replace("\"", ""));
                 args = args.Replace("@DST@", tempFile);
@@ -61,7 +61,7 @@ namespace SServer.cssp
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 process.StartInfo.Arguments = args;
-                process.StartInfo.FileName = tempFileW;
+                process.StartInfo.FileName = ffmpegPath;
                 process.Start();
                 process.WaitForExit();
                 process.Close();
