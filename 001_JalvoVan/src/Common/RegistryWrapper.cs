@@ -73,8 +73,7 @@ namespace Common
                     {
                         // A new value is stored as a DWord; an existing value keeps its registry
                         // kind, and kinds other than DWord, Binary and String are left untouched.
-                        object oType = targetKey.GetValue(valueName, null);
-                        if (oType == null)
+                        if (targetKey.GetValue(valueName, null) == null)
                         {
                             targetKey.SetValue(valueName, unchecked((int)Convert.ToInt64(value)),
                                 Microsoft.Win32.RegistryValueKind.DWord);

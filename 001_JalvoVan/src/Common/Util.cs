@@ -351,7 +351,6 @@ namespace Common
 
             ArrayList args = new ArrayList();
             String sVal;
-            int recompIdx;
             String temp;
             while (len > 0)
             {
@@ -377,8 +376,7 @@ namespace Common
 
                 sVal = str.Substring(0, idx);
 
-                recompIdx = len - idx;
-                str = str.Substring(idx, recompIdx).Trim();
+                str = str.Substring(idx, len - idx).Trim();
                 args.Add(sVal.Trim(new char[] { '\"' }));
 
                 len = str.Length;
@@ -509,13 +507,11 @@ namespace Common
             }
             else if (isHorizen) {
                 newRect.X = 0;
-                newRect.Width = newRect.Width;
                 newRect.Y = (newRect.Height - (int)(cyImage / ratioScale)) >> 1;
                 newRect.Height = (int)(cyImage / ratioScale);
             }
             else {
                 newRect.Y = 0;
-                newRect.Height = newRect.Height;
                 newRect.X = (newRect.Width - (int)(cxImage / ratioScaleY)) >> 1;
                 newRect.Width = (int)((cxImage / ratioScaleY));
             }
@@ -615,8 +611,6 @@ namespace Common
             }
             catch (WebException wex)
             {
-                string err = wex.Message;
-
                 HttpWebResponse webResponse = (HttpWebResponse)wex.Response;
                 if (webResponse != null)
                 {
@@ -691,8 +685,6 @@ namespace Common
             }
             catch (WebException wex)
             {
-                string err = wex.Message;
-
                 HttpWebResponse webResponse = (HttpWebResponse)wex.Response;
                 if (webResponse != null)
                 {
@@ -708,7 +700,6 @@ namespace Common
             }
             catch (Exception ex)
             {
-                string err = ex.Message;
             }
             finally
             {
@@ -813,13 +804,11 @@ namespace Common
                 byte[] buf = new byte[204800];
 
                 long allDataSize = headerbytes.Length + endbytes.Length + length;
-                int progressLen = 0;
 
                 // write file
                 m_req.ContentLength = allDataSize;
                 writer = m_req.GetRequestStream();
                 writer.Write(headerbytes, 0, headerbytes.Length);
-                progressLen += headerbytes.Length;
 
                 int size = 0;
                 int total = 0;
@@ -829,10 +818,8 @@ namespace Common
                     if (size == 0) break;
                     writer.Write(buf, 0, size);
                     total += size;
-                    progressLen = total;
                 }
                 writer.Write(endbytes, 0, endbytes.Length);
-                progressLen += endbytes.Length;
 
                 writer.Close();
                 writer.Dispose();
@@ -863,7 +850,6 @@ namespace Common
             }
             catch (WebException wex)
             {
-                string err = wex.Message;
                 HttpWebResponse webResponse = (HttpWebResponse)wex.Response;
                 if (webResponse != null)
                 {
@@ -974,10 +960,6 @@ namespace Common
 
                 HttpWebResponse mWebResponse = (HttpWebResponse)m_req.GetResponse();
 
-                long size = mWebResponse.ContentLength;
-
-                string contentDisposition = mWebResponse.Headers["Content-Disposition"];
-
                 m_ReceiveStream = mWebResponse.GetResponseStream();
                 nfs = new FileStream(path, FileMode.Create);
                 byte[] Buffer = new byte[1024 * 100];
@@ -993,14 +975,10 @@ namespace Common
             }
             catch (WebException e)
             {
-                string err = e.Message;
-                
                 HttpWebResponse webResponse = (HttpWebResponse)e.Response;
 
                 if (webResponse != null)
                 {
-                    string description = webResponse.StatusDescription;
-
                     webResponse.Close();
                 }
 
@@ -1017,7 +995,6 @@ namespace Common
                 if (nfs != null) nfs.Close();
             }
 
-            string err2 = sb.ToString();
             return null;
         }
 
@@ -1028,9 +1005,7 @@ namespace Common
             {
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter ser = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                 fs = new System.IO.FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write);
-                System.IO.StreamWriter sw = new System.IO.StreamWriter(fs);
-
-                ser.Serialize(sw.BaseStream, h);
+                ser.Serialize(fs, h);
 
 
                 fs.Flush();
@@ -1039,7 +1014,6 @@ namespace Common
             }
             catch (Exception ex)
             {
-                string err = ex.Message;
             }
             finally
             {
@@ -1059,10 +1033,9 @@ namespace Common
                 }
 
                 fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                System.IO.StreamReader sw = new System.IO.StreamReader(fs);
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bs = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 
-                Hashtable h = (Hashtable)bs.Deserialize(sw.BaseStream);
+                Hashtable h = (Hashtable)bs.Deserialize(fs);
 
                 fs.Close();
                 fs.Dispose();
@@ -1071,7 +1044,6 @@ namespace Common
             }
             catch (Exception ex)
             {
-                string err = ex.Message;
             }
             finally
             {
@@ -1243,9 +1215,7 @@ namespace Common
             {
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter ser = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                 fs = new System.IO.FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write);
-                System.IO.StreamWriter sw = new System.IO.StreamWriter(fs);
-
-                ser.Serialize(sw.BaseStream, h);
+                ser.Serialize(fs, h);
 
 
                 fs.Flush();
@@ -1254,7 +1224,6 @@ namespace Common
             }
             catch (Exception ex)
             {
-                string err = ex.Message;
             }
             finally
             {
@@ -1274,10 +1243,9 @@ namespace Common
                 }
 
                 fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                System.IO.StreamReader sw = new System.IO.StreamReader(fs);
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bs = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 
-                List<object> h = (List<object>)bs.Deserialize(sw.BaseStream);
+                List<object> h = (List<object>)bs.Deserialize(fs);
 
                 fs.Close();
                 fs.Dispose();
@@ -1286,7 +1254,6 @@ namespace Common
             }
             catch (Exception ex)
             {
-                string err = ex.Message;
             }
             finally
             {
