@@ -141,11 +141,11 @@ namespace JalvoVan.Framework
         }
         public void LockDraw(bool value)
         {
-            mLockDrawRef += (value == true) ? 1 : -1;
+            mLockDrawRef += value ? 1 : -1;
         }
         public bool LockDraw()
         {
-            return (mLockDrawRef == 0) ? false : true;
+            return mLockDrawRef != 0;
         }
         public override void Redraw()
         {
@@ -282,7 +282,7 @@ namespace JalvoVan.Framework
                 if (delta < 0)
                     delta = -60;
 
-                RelayTouchEvent(e.getAction(), (int)fx, (int)fy, (int)delta);
+                RelayTouchEvent(e.getAction(), (int)fx, (int)fy, delta);
             }
             catch (Exception er)
             {
@@ -294,25 +294,25 @@ namespace JalvoVan.Framework
         {
             switch (action)
             {
-                case 1:
+                case MotionEvent.ACTION_DOWN:
                     OnTouchDown(x, y);
                     break;
-                case 2:
+                case MotionEvent.ACTION_UP:
                     OnTouchUp(x, y);
                     break;
-                case 3:
+                case MotionEvent.ACTION_MOVE:
                     OnTouchMove(x, y);
                     break;
-                case 5:
+                case MotionEvent.ACTION_WHEEL:
                     OnTouchWheel(x, y, delta);
                     break;
-                case 6:
+                case MotionEvent.ACTION_DBLCLICK:
                     OnTouchDblClk(x, y);
                     break;
-                case 7:
+                case MotionEvent.ACTION_DOWN_RIGHT:
                     OnTouchDownRight(x, y);
                     break;
-                case 8:
+                case MotionEvent.ACTION_UP_RIGHT:
                     OnTouchUpRight(x, y);
                     break;
             }

@@ -104,22 +104,21 @@ namespace JalvoVan.Framework
         }
         /// <summary>
         /// Measures the label wrapped to the display width with unlimited height on the window's
-        /// shared canvas and returns only the measured height. It needs no prior drawing.
+        /// shared canvas and returns the number of lines it fills. It needs no prior drawing.
         /// </summary>
-        public int MeasuredHeight2()
+        public int MeasuredLineCount()
         {
             Rect r = DisplayRect();
             int w = r.width();
             MFont font = MFontManager.GetFont(Style().FontFamily, Style().FontSize, Style().FontBold, Style().FontItalic);
-            int lineHeight = font.LineHeight();
 
             string txt = this.Label();
-            int textWidth = 0;
-            int textHeight = 0;
+            int charactersFitted = 0;
+            int linesFilled = 0;
             System.Drawing.SizeF sf = new System.Drawing.SizeF(w, Int32.MaxValue);
             MGraphics g = Window().AppWindow().Graphics();
-            g.Canvas().MeasureString(txt, font.ToDevFont(), sf, System.Drawing.StringFormat.GenericDefault, out textWidth, out textHeight);
-            return textHeight;
+            g.Canvas().MeasureString(txt, font.ToDevFont(), sf, System.Drawing.StringFormat.GenericDefault, out charactersFitted, out linesFilled);
+            return linesFilled;
         }
         
         public XFormsCaption()
@@ -171,7 +170,7 @@ namespace JalvoVan.Framework
         /// </summary>
         protected void DrawCachedLabel(MGraphics g, MRenderer r, Rect rect)
         {
-            int w = (int)rect.width();
+            int w = rect.width();
             // The disabled colour replaces the style colour while the control is disabled.
             uint color = Enable() ? Style().Color : mDisableColor;
             string text = Label();

@@ -220,7 +220,7 @@ namespace JalvoVan.Framework
 		public void		KillFocus()
 		{
 			// Losing focus means handing focus to the app window itself.
-			AppWindow().Focus((XFormsControl)AppWindow());
+			AppWindow().Focus(AppWindow());
 		}
 
 		public XFormsControl()

@@ -162,7 +162,6 @@ namespace JalvoVan.Framework
                     }
                     method = target.Id() + "_" + e.Name();
                 }
-                Type t = mWindowData.mClassInstance.GetType();
                 var mm = mWindowData.mEventMethods.get(method);
                 if (mm != null)
                 {
@@ -248,7 +247,7 @@ namespace JalvoVan.Framework
         public bool Load(string path, bool dispathLoad)
         {
             XFormsAppWindow app = AppWindow();
-            bool loadingMode = false;
+            bool loaded = false;
             app.LockDraw(true);
             try
             {
@@ -295,7 +294,7 @@ namespace JalvoVan.Framework
                     }
                     mWindowData.mFormPath = formPath;
                     MXFormsParser parser = new MXFormsParser();
-                    loadingMode = parser.Load(path, this);
+                    loaded = parser.Load(path, this);
                 }
                 else
                 {
@@ -325,8 +324,8 @@ namespace JalvoVan.Framework
                 }
                 if (mPopup)
                 {
-                    Style().Width = (int)(Style().DefaultWidth = mWindowData.mPageWidth);
-                    Style().Height = (int)(Style().DefaultHeight = mWindowData.mPageHeight);
+                    Style().Width = Style().DefaultWidth = mWindowData.mPageWidth;
+                    Style().Height = Style().DefaultHeight = mWindowData.mPageHeight;
                 }
                 // Layout is recalculated only when the root itself loaded or the root is already
                 // loaded; a child loading inside a root that has not loaded yet waits for it.
@@ -346,7 +345,7 @@ namespace JalvoVan.Framework
                     app.Redraw();
                 }
             }
-            return loadingMode;
+            return loaded;
         }
         /// <summary>
         /// Only the first call sends ON_LOAD and every later call sends ON_RELOAD. For the
@@ -379,11 +378,11 @@ namespace JalvoVan.Framework
             }
             else if (name.Equals("pagewidth"))
             {
-                mWindowData.mPageWidth = (int)MUtils.ToCoord(value);
+                mWindowData.mPageWidth = MUtils.ToCoord(value);
             }
             else if (name.Equals("pageheight"))
             {
-                mWindowData.mPageHeight = (int)MUtils.ToCoord(value);
+                mWindowData.mPageHeight = MUtils.ToCoord(value);
             }
             else if (name.Equals("persist"))
             {

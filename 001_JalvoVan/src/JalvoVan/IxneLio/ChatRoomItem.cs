@@ -96,18 +96,18 @@ namespace JalvoVan.IxneLio
                         {
                             if (nType == 0)
                             {
-                                Dictionary<string, object> emotMessage = (Dictionary<string, object>)Data["message"];
+                                Dictionary<string, object> feedMessage = (Dictionary<string, object>)Data["message"];
                                 // Feed type "1" builds an invitation notice and "2" an exit
                                 // notice; any other value leaves strMsg empty, so an empty bubble
                                 // is laid out.
-                                String strTalkType = emotMessage["feedType"].ToString();
+                                String strTalkType = feedMessage["feedType"].ToString();
 
                                 if (strTalkType.Equals("1"))
                                 { // 초대
-                                    Dictionary<string, object> inviter = (Dictionary<string, object>)emotMessage["inviter"];
+                                    Dictionary<string, object> inviter = (Dictionary<string, object>)feedMessage["inviter"];
                                     String strTalkInviter = inviter["nickName"].ToString();   
 
-                                    List<object> members = (List<object>)emotMessage["members"];
+                                    List<object> members = (List<object>)feedMessage["members"];
                                     String strMembers = "";
                                     for (int n = 0; n < members.Count; n++)
                                     {
@@ -220,7 +220,7 @@ namespace JalvoVan.IxneLio
 
                             int num_line = 0;
                             // The result is used as a count of wrapped lines.
-                            num_line = msg.MeasuredHeight2();
+                            num_line = msg.MeasuredLineCount();
                             // One line gives a 17 px caption, a 25 px bubble and a 45 px row;
                             // three lines give 51, 59 and 79.
                             msg.Style().Height = Y_MSG_INIT_MARGIN + (num_line - 1) * 17;
@@ -313,15 +313,15 @@ namespace JalvoVan.IxneLio
                         {
                             if (nType == 0)
                             {
-                                Dictionary<string, object> emotMessage = (Dictionary<string, object>)Data["message"];
-                                String strTalkType = emotMessage["feedType"].ToString();
+                                Dictionary<string, object> feedMessage = (Dictionary<string, object>)Data["message"];
+                                String strTalkType = feedMessage["feedType"].ToString();
 
                                 if (strTalkType.Equals("1"))
                                 { // 초대
-                                    Dictionary<string, object> inviter = (Dictionary<string, object>)emotMessage["inviter"];
+                                    Dictionary<string, object> inviter = (Dictionary<string, object>)feedMessage["inviter"];
                                     String strTalkInviter = inviter["nickName"].ToString();
 
-                                    List<object> members = (List<object>)emotMessage["members"];
+                                    List<object> members = (List<object>)feedMessage["members"];
                                     String strMembers = "";
                                     for (int n = 0; n < members.Count; n++)
                                     {
@@ -410,7 +410,7 @@ namespace JalvoVan.IxneLio
                             msg_style.Width = msg_w - noline_w + 12;
 
                             int num_line = 0;
-                            num_line = msg.MeasuredHeight2();
+                            num_line = msg.MeasuredLineCount();
                             msg.Style().Height = Y_MSG_INIT_MARGIN + (num_line - 1) * 17;
                             // The bubble starts 12 px left of the text and is 16 px wider than it.
                             item.ById("FriendChat").Style().Left = msg_x;
@@ -634,7 +634,7 @@ namespace JalvoVan.IxneLio
                 g.SetFont(font);
 
                 int num_line = 0;
-                num_line = msg.MeasuredHeight2();
+                num_line = msg.MeasuredLineCount();
 
                 h = Y_MSG_INIT_MARGIN + (num_line - 1) * 17;
             }
@@ -764,7 +764,7 @@ namespace JalvoVan.IxneLio
                 g.SetFont(font);
 
                 int num_line = 0;
-                num_line = msg.MeasuredHeight2();
+                num_line = msg.MeasuredLineCount();
 
                 // As on own rows, h is 17 for one line plus 17 per extra line, and stays 0 when
                 // the text is empty.
