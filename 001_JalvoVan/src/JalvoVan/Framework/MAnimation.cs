@@ -47,7 +47,6 @@ namespace JalvoVan.Framework
 
         private Callback mCallback;
         private bool mPlaying;
-        private MAnimation mThis;
         private JHandler mHandler;
         private long mTicks; 
 
@@ -57,7 +56,6 @@ namespace JalvoVan.Framework
             mHandler = new JHandler(this);
             mCallback = cb;
             mPlaying = false;
-            mThis = this;
         }
 
         /** 애니메이션을 시작한다. */
@@ -83,10 +81,10 @@ namespace JalvoVan.Framework
         {
             if (!mPlaying)
             {
-                mCallback.onEndAnimation(mThis);
+                mCallback.onEndAnimation(this);
                 return;
             }
-            mCallback.onFrame(mThis);
+            mCallback.onFrame(this);
             long time = JSystem.currentTimeMillis();
             // Waits out the rest of the frame interval: if 5 ms have passed since the last frame,
             // diff is 16 - 5 = 11 ms.

@@ -21,23 +21,23 @@ namespace JalvoVan.Framework
 		{
 			mClasses = new HashMap<String, Type>();
 
-			Assembly mi = Assembly.GetExecutingAssembly();
+			Assembly assembly = Assembly.GetExecutingAssembly();
 
 			// Assembly.GetType returns null for a type name it cannot find, and such an entry is
 			// then reported as unknown by CreateInstance.
-			SetClass("xforms.group", mi.GetType("JalvoVan.Framework.XFormsGroup"));
-			SetClass("xforms.iviewer", mi.GetType("JalvoVan.Framework.XFormsWindow"));
+			SetClass("xforms.group", assembly.GetType("JalvoVan.Framework.XFormsGroup"));
+			SetClass("xforms.iviewer", assembly.GetType("JalvoVan.Framework.XFormsWindow"));
 
-			SetClass("xforms.caption", mi.GetType("JalvoVan.Framework.XFormsCaption"));
-			SetClass("xforms.button", mi.GetType("JalvoVan.Framework.XFormsButton"));
-			SetClass("xforms.input", mi.GetType("JalvoVan.Framework.XFormsInput"));
-			SetClass("xforms.checkbox", mi.GetType("JalvoVan.Framework.XFormsCheckBox"));
-			SetClass("xforms.radio", mi.GetType("JalvoVan.Framework.XFormsRadio"));
-			SetClass("xforms.img", mi.GetType("JalvoVan.Framework.XFormsImg"));
-			SetClass("xforms.repeat", mi.GetType("JalvoVan.Framework.XFormsRepeat"));
+			SetClass("xforms.caption", assembly.GetType("JalvoVan.Framework.XFormsCaption"));
+			SetClass("xforms.button", assembly.GetType("JalvoVan.Framework.XFormsButton"));
+			SetClass("xforms.input", assembly.GetType("JalvoVan.Framework.XFormsInput"));
+			SetClass("xforms.checkbox", assembly.GetType("JalvoVan.Framework.XFormsCheckBox"));
+			SetClass("xforms.radio", assembly.GetType("JalvoVan.Framework.XFormsRadio"));
+			SetClass("xforms.img", assembly.GetType("JalvoVan.Framework.XFormsImg"));
+			SetClass("xforms.repeat", assembly.GetType("JalvoVan.Framework.XFormsRepeat"));
 			// The plus sign is reflection's syntax for a nested type, here Item declared inside
 			// XFormsRepeat.
-			SetClass("xforms.item", mi.GetType("JalvoVan.Framework.XFormsRepeat+Item"));
+			SetClass("xforms.item", assembly.GetType("JalvoVan.Framework.XFormsRepeat+Item"));
 		}
 
 		public static void SetClass(String name, Type c)

@@ -78,11 +78,9 @@ namespace JalvoVan.Framework {
 
 		public void Refresh(T data)
 		{
-		    ArrayList<T> list = this.VisibleArray();
 		    // The index comes from the visible list, so while a filter is active it is the item's
 		    // position among the filtered items.
-		    int realIndex = list.IndexOf(data);
-		    DispatchConsumer(MDataProvider<T>.DATA_REFRESH, realIndex);
+		    DispatchConsumer(MDataProvider<T>.DATA_REFRESH, this.VisibleArray().IndexOf(data));
         }
 
         public void Refresh(int index)

@@ -64,8 +64,7 @@ namespace JalvoVan.Framework
         /// </summary>
         public void Play(float duration, Listener listener)
         {
-            Player onFrame = new Player(this.mItems, duration, listener);
-            new MAnimation(onFrame).Start();
+            new MAnimation(new Player(this.mItems, duration, listener)).Start();
         }
 
         public interface Listener
@@ -88,8 +87,8 @@ namespace JalvoVan.Framework
             public AlphaEffectItem(XFormsControl target, int start, int end)
             {
                 this.mTarget = target;
-                this.mStart = (float) start;
-                this.mEnd = (float) end;
+                this.mStart = start;
+                this.mEnd = end;
             }
 
             /// <summary>
@@ -138,7 +137,7 @@ namespace JalvoVan.Framework
             {
                 this.mTarget = target;
                 this.mStart = 0f;
-                this.mEnd = (float) end;
+                this.mEnd = end;
                 this.mTempId = tempId;
             }
 
@@ -212,7 +211,7 @@ namespace JalvoVan.Framework
             public EnableEffectItem(XFormsControl target, string tempId, int end)
             {
                 this.mTarget = target;
-                this.mStart = (float) end;
+                this.mStart = end;
                 this.mEnd = 0f;
                 this.mTempId = tempId;
             }
@@ -323,23 +322,21 @@ namespace JalvoVan.Framework
 
             public bool PreDraw(MGraphics g, XFormsControl target)
             {
-                Bitmap mFlip = this.mFlip1;
-                Bitmap bitmap2 = this.mFlip2;
-                int left = this.mTarget.Style().Width;
-                int top = this.mTarget.Style().Height;
+                int width = this.mTarget.Style().Width;
+                int height = this.mTarget.Style().Height;
                 // Example with width 320 and mStart 80: with dir -1 the old page is drawn at x -80
                 // and the new one at 240, sliding left. With any other dir the old page is at 80
                 // and the new one at -240.
-                g.BeginLayer(0, 0, left, top, true);
+                g.BeginLayer(0, 0, width, height, true);
                 if (this.mDir == -1)
                 {
-                    g.DrawBitmap(mFlip, -((int) this.mStart), 0);
-                    g.DrawBitmap(bitmap2, (-((int) this.mStart) + left), 0);
+                    g.DrawBitmap(this.mFlip1, -((int) this.mStart), 0);
+                    g.DrawBitmap(this.mFlip2, (-((int) this.mStart) + width), 0);
                 }
                 else
                 {
-                    g.DrawBitmap(mFlip, (int) this.mStart, 0);
-                    g.DrawBitmap(bitmap2, ((int) this.mStart - left), 0);
+                    g.DrawBitmap(this.mFlip1, (int) this.mStart, 0);
+                    g.DrawBitmap(this.mFlip2, ((int) this.mStart - width), 0);
                 }
                 g.EndLayer(true);
                 return true;
@@ -394,10 +391,10 @@ namespace JalvoVan.Framework
             public LayoutEffectItem(XFormsControl target, int xMove, int yMove, int xResize, int yResize)
             {
                 this.mTarget = target;
-                this.mXMove = (float) xMove;
-                this.mYMove = (float) yMove;
-                this.mXResize = (float) xResize;
-                this.mYResize = (float) yResize;
+                this.mXMove = xMove;
+                this.mYMove = yMove;
+                this.mXResize = xResize;
+                this.mYResize = yResize;
             }
 
             public void OnEnd()
@@ -428,10 +425,10 @@ namespace JalvoVan.Framework
 
             public void OnStart(float duration)
             {
-                this.mX = (float) this.mTarget.Style().Left;
-                this.mY = (float) this.mTarget.Style().Top;
-                this.mW = (float) this.mTarget.Style().Width;
-                this.mH = (float) this.mTarget.Style().Height;
+                this.mX = this.mTarget.Style().Left;
+                this.mY = this.mTarget.Style().Top;
+                this.mW = this.mTarget.Style().Width;
+                this.mH = this.mTarget.Style().Height;
                 this.mX2 = this.mX + this.mXMove;
                 this.mY2 = this.mY + this.mYMove;
                 this.mW2 = this.mW + this.mXResize;

@@ -57,11 +57,11 @@ namespace JalvoVan.Framework
 
 			if( temp.Length <= 6 )
 			{
-				color = ( uint )( Convert.ToUInt32( temp, 16 ) | 0xFF000000 );
+				color = Convert.ToUInt32( temp, 16 ) | 0xFF000000;
 			}
 			else
 			{
-				color = ( uint )( Convert.ToUInt32( temp, 16 ) );
+				color = Convert.ToUInt32( temp, 16 );
 			}
 
 			return color;
@@ -159,9 +159,9 @@ namespace JalvoVan.Framework
 
 			if( proportion1 < 1.0f && proportion2 < 1.0f )
 			{
-				outRect.left = ( int )( outRect.width() - cxImage ) >> 1;
+				outRect.left = ( outRect.width() - cxImage ) >> 1;
 				outRect.right = outRect.left + cxImage;
-				outRect.top = ( int )( outRect.height() - cyImage ) >> 1;
+				outRect.top = ( outRect.height() - cyImage ) >> 1;
 				outRect.bottom = outRect.top + cyImage;
 			}
 			else if( isLandscape )

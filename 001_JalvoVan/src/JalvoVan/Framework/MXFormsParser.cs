@@ -21,15 +21,10 @@ namespace JalvoVan.Framework
             MUtils.WriteLog("Load", "'" + path + "'");
             try
             {
-                int length = 0x100;
                 // Holds, for each XML depth, the control created at that depth. An end tag closes
                 // the open control only when it is the one its own start tag created, so elements
                 // that created nothing leave current unchanged.
-                XFormsElement[] stack = new XFormsElement[length];
-                for (int i = 0; i < length; i++)
-                {
-                    stack[i] = null;
-                }
+                XFormsElement[] stack = new XFormsElement[0x100];
                 XFormsElement current = null;
                 reader = new XmlTextReader(path);
                 // With no resolver, external DTDs and entities referenced by the file are not
@@ -63,8 +58,7 @@ namespace JalvoVan.Framework
                             for (int j = 0; j < attributeCount; j++)
                             {
                                 reader.MoveToAttribute(j);
-                                string attributeName = reader.Name;
-                                if (!attributeName.Equals("type"))
+                                if (!reader.Name.Equals("type"))
                                 {
                                     continue;
                                 }
@@ -105,9 +99,7 @@ namespace JalvoVan.Framework
                             for (int k = 0; k < count; k++)
                             {
                                 reader.MoveToAttribute(k);
-                                string attributeName = reader.Name;
-                                string attributeValue = reader.Value;
-                                current.SetAttribute(attributeName, attributeValue);
+                                current.SetAttribute(reader.Name, reader.Value);
                             }
                             reader.MoveToElement();
                             current.OnInitialize();
