@@ -87,7 +87,7 @@ namespace Jalsafen
         public void UserPicture_OnClick(MEvent e)
         {
             MEffect effect = new MEffect();
-            effect.AddAlphaEffect((XFormsControl) e.Target(), 0, 0xff);
+            effect.AddAlphaEffect(e.Target(), 0, 0xff);
             // Player counts 1000 as frames, so alpha rises 0.255 per frame and OnEnd sets exactly
             // 0xff. With a null listener, no one is notified when the fade starts or ends.
             effect.Play(1000f, null);

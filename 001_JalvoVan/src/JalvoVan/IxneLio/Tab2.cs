@@ -232,9 +232,7 @@ namespace JalvoVan.IxneLio
                 data["save"] = "true";
                 data["directChatId"] = chatRoom["chatId"];
                 data["id"] = chatRoom["chatId"];
-                string lastUpdatedAt = chatRoom["lastUpdatedAt"].ToString();
-
-                data["lastUpdatedAt"] = lastUpdatedAt;
+                data["lastUpdatedAt"] = chatRoom["lastUpdatedAt"].ToString();
                 data["localMessage"] = chatRoom["lastMessage"].ToString();
                 // A room matched in friends is swapped for the fresh data. The cache entry with
                 // the same directChatId is then replaced, or the data is appended when the cache
@@ -674,7 +672,6 @@ namespace JalvoVan.IxneLio
             }
             catch (Exception e)
             {
-                string strError = e.Message;
             }
 
             // Sorting happens after all display keys are set, because the comparer reads
@@ -696,7 +693,6 @@ namespace JalvoVan.IxneLio
                     }
                     catch (Exception ev)
                     {
-                        string err = ev.Message;
                     }
 
                     // Entries without a usable directChatId are not shown, though some may already
@@ -711,7 +707,6 @@ namespace JalvoVan.IxneLio
             }
             catch (Exception e)
             {
-                string strError = e.Message;
             }
 
             // Sets the window title to a fixed prefix plus the iTotal count in parentheses.
@@ -735,8 +730,7 @@ namespace JalvoVan.IxneLio
         internal static string ChatRoom(string chatid, string since)
         {
             string request = "since=" + since;
-            string chat =  Common.Util.HttpPost("https://ch-talk.kakao.com:443/android/chats/" + chatid + ".json", request);
-            return chat;
+            return Common.Util.HttpPost("https://ch-talk.kakao.com:443/android/chats/" + chatid + ".json", request);
         }
 
         /// <summary>
@@ -833,19 +827,19 @@ namespace JalvoVan.IxneLio
                 }
 
                 BrileRex.MainForm.Log.m_main.mProfile = new BrileRex.ProfileForm();
-                string strImageFileName = selected.Data["fullProfileImageUrl"].ToString();
+                string imageUrl = selected.Data["fullProfileImageUrl"].ToString();
                 // With no full-size image URL the new form is left unshown.
-                if (strImageFileName.Equals(""))
+                if (imageUrl.Equals(""))
                 {
                     return;
                 }
                 // Same hashing as the list thumbnails, giving the local file name the profile form
                 // uses for the full-size picture.
-                string localPath = ((uint)strImageFileName.GetHashCode()).ToString();
+                string fileName = ((uint)imageUrl.GetHashCode()).ToString();
 
                 BrileRex.MainForm.Log.m_main.mProfile.SetXY(BrileRex.MainForm.Log.m_main.Left, BrileRex.MainForm.Log.m_main.Top);
                 BrileRex.MainForm.Log.m_main.mProfile.SetStatus(selected.Data["nickName"].ToString(), selected.Data["statusMessage"].ToString());
-                BrileRex.MainForm.Log.m_main.mProfile.SetPicture(strImageFileName, localPath);
+                BrileRex.MainForm.Log.m_main.mProfile.SetPicture(imageUrl, fileName);
                 BrileRex.MainForm.Log.m_main.mProfile.Show();
 
                 // Returns focus to the main window after showing the profile form.
@@ -1077,9 +1071,7 @@ namespace JalvoVan.IxneLio
 
                 data["directChatId"] = chatRoom["chatId"];
                 data["id"] = chatRoom["chatId"];
-                string lastUpdatedAt = chatRoom["lastUpdatedAt"].ToString();
-
-                data["lastUpdatedAt"] = lastUpdatedAt;
+                data["lastUpdatedAt"] = chatRoom["lastUpdatedAt"].ToString();
                 data["localMessage"] = chatRoom["lastMessage"].ToString();
                 friends.Add(data);
             }
