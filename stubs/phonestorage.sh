@@ -8,7 +8,7 @@
 #     sh stubs/phonestorage.sh [FOLDER]      then start BrileRex with ADB_PHONE=FOLDER
 set -e
 phone=${1:-/tmp/phone}
-img="$(cd "$(dirname "$0")/.." && pwd)/001_JalvoVan/app/img/icon.png"
+img="$(cd "$(dirname "$0")/.." && pwd)/BrileRex/app/img/icon.png"
 src=$(mktemp -d)
 mkdir -p "$src/res/drawable" "$src/res/drawable-hdpi-v4" "$src/res/values" "$src/res/color" "$phone/sdcard/podpang" "$phone/data/app"
 cp "$img" "$src/res/drawable/icon.png"
